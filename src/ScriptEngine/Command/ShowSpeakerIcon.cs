@@ -1,0 +1,39 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+using ScriptEngine.Structures;
+using Fungus;
+
+namespace ScriptEngine.Command
+{
+	public sealed class ShowSpeakerIcon : Base, ICommand
+	{
+		public IEnumerator Process(string[] args, CommandParameter param, CommandResult result)
+		{
+			if (param.presentation.speakerIcon == null) {
+				yield break;
+			}
+
+			int icon_id = int.Parse (args [0]);
+			GameObject game = param.presentation.speakerIcon;
+			game.SetActive (true);
+			Image image = game.GetComponent<Image> ();
+			image.sprite = Parameter.GetImageById (icon_id);
+			yield break;
+		}
+
+		public void ProcessAtLoad(string[] args, CommandParameter param, CommandResult result)
+		{
+			if (param.presentation.speakerIcon == null) {
+				return;
+			}
+
+			int icon_id = int.Parse (args [0]);
+			GameObject game = param.presentation.speakerIcon;
+			game.SetActive (true);
+			Image image = game.GetComponent<Image> ();
+			image.sprite = Parameter.GetImageById (icon_id);
+		}
+	}
+}

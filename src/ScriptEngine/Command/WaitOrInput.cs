@@ -1,0 +1,26 @@
+using System.Collections;
+using UnityEngine;
+using Utility;
+using ScriptEngine.Structures;
+
+namespace ScriptEngine.Command
+{
+	/// 引数で指定した秒数待つか、キー入力があるまで待つ
+	public sealed class WaitOrInput
+		: Base
+		, ICommand
+	{
+		public IEnumerator Process( string[] args, CommandParameter param, CommandResult result )
+		{
+			if( param.isSkipText ) yield break;
+			var duration = float.Parse( args[0] );
+
+			var is_elapsed = false;
+			StartCoroutine( CoroutineUtil.WaitForSecondsThenProcess( duration, () => { is_elapsed = true; } ) );
+			while( !is_elapsed && !Input.anyKeyDown ) yield return null;
+		}
+		public void ProcessAtLoad( string[] args, CommandParameter param, CommandResult result )
+		{
+		}
+	}
+}

@@ -1,0 +1,10 @@
+/*
+ * Unity component exposing a public currentLine counter; nothing here updates it.
+ */
+using UnityEngine;
+
+namespace ScriptEngine {
+    public class Ruby : MonoBehaviour {
+        public int currentLine;
+    }
+}

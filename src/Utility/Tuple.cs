@@ -1,0 +1,17 @@
+/*
+ * Create helpers whose type arguments are inferred from the items, for two- and three-item Tuple
+ * values.
+ */
+using System;
+
+namespace Utility {
+  static public class Tuple {
+    static public Tuple<T1, T2> Create<T1, T2>(T1 item1, T2 second){
+      return new Tuple<T1, T2>(item1, second);
+    }
+
+    static public Tuple<T1, T2, T3> Create<T1, T2, T3>(T1 item1, T2 second, T3 third){
+      return new Tuple<T1, T2, T3>(item1, second, third);
+    }
+  }
+}
