@@ -4,7 +4,6 @@
  * caller passes.
  */
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
 public class ComponentState : MonoBehaviour {

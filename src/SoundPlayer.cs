@@ -11,7 +11,12 @@ using UnityEngine.Audio;
 using Utility;
 
 
-public class SoundPlayer {
+public class SoundPlayer : Singleton<SoundPlayer> {
+  // BGM テーブル上の曲の番号
+  public enum BGM {
+    TITLE = 1,
+  }
+
   private GameObject      soundPlayer;
   private GameObject      sePlayer;
   private AudioSource     audioSourceSE;

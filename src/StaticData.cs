@@ -1,10 +1,10 @@
 /*
  * Holder for values shared across scenes; the private constructor leaves creation to reflection
- * such as Singleton<T>.Instance.
+ * such as Singleton<T>.Instance, which StaticData.Instance() is.
  */
 using ScriptEngine.Structures;
 
-public class StaticData {
+public class StaticData : Utility.Singleton<StaticData> {
   private StaticData(){
 
   }

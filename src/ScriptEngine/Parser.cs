@@ -162,6 +162,7 @@ namespace ScriptEngine {
             param.characterBodyOfsY = map["キャラクタ"][6].Select(e => float.Parse(e)).ToArray();
             param.characterFaceOfsX = map["キャラクタ"][7].Select(e => float.Parse(e)).ToArray();
             param.characterFaceOfsY = map["キャラクタ"][8].Select(e => float.Parse(e)).ToArray();
+            param.characterFace = map["表情"][0].ToArray();
             param.imageFilepath = map["画像"][0].ToArray();
             param.imageWidth = map["画像"][1].Select(e => int.Parse(e)).ToArray();
             param.imageHeight = map["画像"][2].Select(e => int.Parse(e)).ToArray();

@@ -1,6 +1,6 @@
 /*
  * Create helpers whose type arguments are inferred from the items, for two- and three-item Tuple
- * values.
+ * values, and the two Tuple classes they make.
  */
 using System;
 
@@ -12,6 +12,16 @@ namespace Utility {
 
     static public Tuple<T1, T2, T3> Create<T1, T2, T3>(T1 item1, T2 second, T3 third){
       return new Tuple<T1, T2, T3>(item1, second, third);
+    }
+  }
+
+  public class Tuple<T1, T2> : System.Tuple<T1, T2> {
+    public Tuple(T1 item1, T2 second) : base(item1, second){
+    }
+  }
+
+  public class Tuple<T1, T2, T3> : System.Tuple<T1, T2, T3> {
+    public Tuple(T1 item1, T2 second, T3 third) : base(item1, second, third){
     }
   }
 }

@@ -1,4 +1,3 @@
-using Scene.Arguments;
 using UnityEngine;
 using System.Collections;
 

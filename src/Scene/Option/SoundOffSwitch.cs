@@ -1,4 +1,3 @@
-using Scene.Arguments;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

@@ -10,7 +10,7 @@ namespace ScriptEngine.Command
 		/// </summary>
 		public System.Collections.IEnumerator Process(string[] args, ScriptEngine.Structures.CommandParameter param, ScriptEngine.Structures.CommandResult result)
 		{
-			Singleton<SoundPlayer>.Instance().PauseBGM();
+			Singleton<SoundPlayer>.Instance().RestartBGM();
 			yield break;
 		}
 

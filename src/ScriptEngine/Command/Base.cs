@@ -7,7 +7,7 @@ using Utility;
 
 namespace ScriptEngine.Command
 {
-	public abstract class Base
+	public abstract class Base : Object
 	{
 		protected Base()
 		{

@@ -24,6 +24,7 @@ namespace ScriptEngine.Command
 
 			// CharaInfoの生成
 			CharaInfo charaInfo = new CharaInfo ();
+			charaInfo.instance = obj;
 			charaInfo.instanceId = obj.GetInstanceID ();
 			charaInfo.posId = posId;
 			charaInfo.faceId = faceId;

@@ -1,10 +1,10 @@
+using ScriptEngine.Structures;
 namespace ScriptEngine.Command
 {
     using System;
     using System.Collections;
     using System.Collections.Generic;
     using System.Linq;
-    using ScriptEngine.Structures;
     using UnityEngine;
     using UnityEngine.UI;
 
@@ -64,6 +64,7 @@ namespace ScriptEngine.Command
             foreach (var info in param.charaInfoMapHide)
             {
                 info.Value.instance = CreateCharacterImage2(info.Key, info.Value.posId, param.presentation.imagePanel.transform);
+                info.Value.instanceId = info.Value.instance.GetInstanceID();
 
                 // 背景とボタン群とか、メッセージデータ群の上で表示しないといけない
                 info.Value.instance.transform.SetSiblingIndex(1 + param.charaInfoMapShow.Count);
@@ -269,6 +270,7 @@ namespace ScriptEngine.Command
             foreach (var pair in chara_infomaps)
             {
                 pair.Value.instance = CreateCharacterImage2(pair.Key, pair.Value.posId, param.presentation.imagePanel.transform);
+                pair.Value.instanceId = pair.Value.instance.GetInstanceID();
 
                 // 背景とボタン群とか、メッセージデータ群の上で表示しないといけない
                 pair.Value.instance.transform.SetSiblingIndex(1 + param.charaInfoMapShow.Count);

@@ -1,7 +1,7 @@
+using ScriptEngine.Structures;
 namespace ScriptEngine.Command
 {
     using System.Collections;
-    using ScriptEngine.Structures;
     using UnityEngine;
 
     // CHMSGF命令

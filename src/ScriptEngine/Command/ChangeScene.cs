@@ -1,7 +1,7 @@
+using ScriptEngine.Structures;
 namespace ScriptEngine.Command
 {
     using System.Collections;
-    using ScriptEngine.Structures;
 
     // CHSCN命令
     // var0: コンバートされたＩＤ

@@ -1,8 +1,8 @@
+using ScriptEngine.Structures;
 namespace ScriptEngine.Command
 {
     using System.Collections;
     using System.Collections.Generic;
-    using ScriptEngine.Structures;
     using UnityEngine;
     using UnityEngine.UI;
     using Utility;

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using ScriptEngine.Structures;
 using UnityEngine;
-using UnityEngine.Video;
 using UnityEngine.UI;
 
 namespace ScriptEngine.Command

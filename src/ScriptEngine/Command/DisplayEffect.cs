@@ -1,9 +1,7 @@
 using System.Collections;
 using ScriptEngine.Structures;
 using Utility;
-using Parameter;
 using UnityEngine;
-using UnityEngine.Video;
 using UnityEngine.UI;
 
 namespace ScriptEngine.Command

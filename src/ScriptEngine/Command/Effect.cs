@@ -1,11 +1,8 @@
 using System.Collections;
 using ScriptEngine.Structures;
-using ExceptionUtil;
-using Parameter;
 using UnityEngine;
 using UnityEngine.UI;
 using Utility;
-using UI;
 
 namespace ScriptEngine.Command
 {

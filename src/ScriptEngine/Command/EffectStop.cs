@@ -1,8 +1,5 @@
 using System.Collections;
 using ScriptEngine.Structures;
-using ExceptionUtil;
-using Parameter;
-using UI;
 using UnityEngine;
 using UnityEngine.UI;
 using Utility;

@@ -1,9 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using ScriptEngine.Structures;
-using ExceptionUtil;
 using UnityEngine;
-using UI;
 using Utility;
 
 namespace ScriptEngine.Command

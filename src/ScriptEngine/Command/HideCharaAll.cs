@@ -2,8 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using ScriptEngine.Structures;
-using ExceptionUtil;
-using UI;
 using UnityEngine;
 using UnityEngine.UI;
 using Utility;

@@ -23,6 +23,10 @@ namespace ScriptEngine.Command
 
         public void ProcessAtLoad(string[] args, ScriptEngine.Structures.CommandParameter param, ScriptEngine.Structures.CommandResult result)
         {
+            string var_name = args[2];
+
+            param.variableMap[var_name] = param.resultIf[param.currentIfNo].ToString();
+            param.currentIfNo++;
         }
     }
 }

@@ -40,6 +40,10 @@ namespace ScriptEngine.Command
 
         public void ProcessAtLoad(string[] args, ScriptEngine.Structures.CommandParameter param, ScriptEngine.Structures.CommandResult result)
         {
+            int[] cmdnos = new int[] { int.Parse(args[3]), int.Parse(args[4]), int.Parse(args[5]) };
+
+            result.nextCommandNo = cmdnos[param.resultIf[param.currentIfNo] - 1];
+            param.currentIfNo++;
         }
     }
 }

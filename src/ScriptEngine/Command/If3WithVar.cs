@@ -32,6 +32,10 @@ namespace ScriptEngine.Command
         /// </summary>
         public void ProcessAtLoad(string[] args, ScriptEngine.Structures.CommandParameter param, ScriptEngine.Structures.CommandResult result)
         {
+            string var_name = args[3];
+
+            param.variableMap[var_name] = param.resultIf[param.currentIfNo].ToString();
+            param.currentIfNo++;
         }
     }
 }

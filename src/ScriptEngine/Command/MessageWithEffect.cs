@@ -115,7 +115,7 @@ namespace ScriptEngine.Command
         /// </summary>
         public void ProcessAtLoad(string[] args, ScriptEngine.Structures.CommandParameter param, ScriptEngine.Structures.CommandResult result)
         {
-            Text backlog_text = GameObject.FindWithTag("UI_Messagebacklog").GetComponent<Text>();
+            Text backlog_text = GameObject.FindWithTag("UI_MessageBacklog").GetComponent<Text>();
 
             param.isShowMessageOverlay = true;
 

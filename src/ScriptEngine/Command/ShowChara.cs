@@ -37,7 +37,7 @@ namespace ScriptEngine.Command
 				}
 			}
 
-			var tuple = CreateHideCharacter(chara_id, face_id, show_anime_id);
+			var tuple = CreateCharacterImage(chara_id, face_id, show_anime_id, param.presentation.imagePanel.transform);
 			{
 				CharaInfo character_info = tuple.Item2;
 				param.charaInfoMapHide.Add(chara_id, character_info);
@@ -66,11 +66,12 @@ namespace ScriptEngine.Command
 					GameObject instance = pair.Value.instance;
 
 					// アニメーションを開始
-					Animator animator = instance.transform.Find ("image").GetComponent<Animator>();
+					Animator animator = instance.GetComponent<Animator>();
 					animator.SetTrigger ("Normal");
 
 					CanvasGroup canvas_group = instance.GetComponent<CanvasGroup>();
 					Common.SetAlpha (canvas_group, 1.0f);
+					instance.name = "CharaImage";
 				}
 
 				// アニメーション待ち

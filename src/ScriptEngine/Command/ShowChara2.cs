@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using ScriptEngine.Structures;
-using Fungus;
 using Utility;
-using DG.Tweening;
 
 namespace ScriptEngine.Command
 {

@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using ScriptEngine.Structures;
-using Fungus;
 using Utility;
-using DG.Tweening;
 
 namespace ScriptEngine.Command
 {
@@ -50,8 +48,9 @@ namespace ScriptEngine.Command
 				// hideのキャラは即時表示させる
 				// キャラインスタンスを生成
 				foreach (var pair in param.charaInfoMapHide) {
-					GameObject instance = CreateCharacterImage3 (pair.Key, pair.Value.posId);
+					GameObject instance = CreateCharacterImage3 (pair.Key, pair.Value.posId, param.presentation.imagePanel.transform);
 					pair.Value.instance = instance;
+					pair.Value.instanceId = instance.GetInstanceID ();
 
 					CanvasGroup canvas_group = instance.GetComponent<CanvasGroup> ();
 					Common.SetAlpha (canvas_group, 1.0f);
@@ -117,6 +116,7 @@ namespace ScriptEngine.Command
 			var background_cnt = GameObject.FindWithTag ("SEngine_Background") == null ? 0 : 1;
 			foreach (var pair in param.charaInfoMapShow) {
 				pair.Value.instance = CreateCharacterImage3 (pair.Key, pair.Value.posId, param.presentation.imagePanel.transform);
+				pair.Value.instanceId = pair.Value.instance.GetInstanceID ();
 				pair.Value.instance.transform.SetSiblingIndex (background_cnt + loop_cnt++);
 				Common.SetAlpha (pair.Value.instance.GetComponent<CanvasGroup>(), 1.0f);
 			}

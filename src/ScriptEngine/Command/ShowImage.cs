@@ -4,7 +4,6 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using ScriptEngine.Structures;
-using Fungus;
 using Utility;
 
 namespace ScriptEngine.Command

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using ScriptEngine.Structures;
-using Fungus;
 
 namespace ScriptEngine.Command
 {

@@ -3,7 +3,6 @@
  * and show-animation IDs, the willRemove mark and updateFaceId.
  */
 using UnityEngine;
-using ScriptEngine.Token;
 
 namespace ScriptEngine.Structures {
 	/// <summary>

@@ -3,7 +3,6 @@
  * willRemove mark, and ofsx and ofsy.
  */
 using UnityEngine;
-using ScriptEngine.Token;
 
 namespace ScriptEngine.Structures {
 	/// <summary>
