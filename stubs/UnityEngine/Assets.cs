@@ -135,7 +135,7 @@ namespace UnityEngine
     public class AudioSource : Behaviour
     {
         bool playing, paused;
-        readonly List<float> oneShots = new List<float>();  // time left of each one-shot
+        readonly List<(AudioClip clip, float left)> oneShots = new List<(AudioClip, float)>();
 
         public AudioClip clip { get; set; }
         public float volume { get; set; } = 1f;
@@ -144,6 +144,8 @@ namespace UnityEngine
         public float time { get; set; }
         public AudioMixerGroup outputAudioMixerGroup { get; set; }
         public bool isPlaying => isActiveAndEnabled && (playing || oneShots.Count > 0);
+        // Stand-in extra for the host: the clips PlayOneShot is playing.
+        public IEnumerable<AudioClip> oneShotClips => oneShots.Select(o => o.clip);
 
         public void Play()
         {
@@ -174,7 +176,7 @@ namespace UnityEngine
         public void PlayOneShot(AudioClip clip)
         {
             if (clip != null)
-                oneShots.Add(clip.length);
+                oneShots.Add((clip, clip.length));
         }
 
         public void GetSpectrumData(float[] samples, int channel, FFTWindow window) => Array.Clear(samples, 0, samples.Length);
@@ -184,7 +186,7 @@ namespace UnityEngine
             if (paused)
                 return;
             for (int i = oneShots.Count - 1; i >= 0; i--)
-                if ((oneShots[i] -= dt) <= 0)
+                if ((oneShots[i] = (oneShots[i].clip, oneShots[i].left - dt)).left <= 0)
                     oneShots.RemoveAt(i);
             if (!playing || clip == null)
                 return;
