@@ -269,12 +269,6 @@ namespace ScriptEngine {
                 currentCmdNo = 0;
                 while (currentCmdNo < data.currentCmdNo) {
 
-                    if (result.nextCommandNo != -1) {
-                        scriptReader.BaseStream.Seek(commandOffset[result.nextCommandNo], SeekOrigin.Begin);
-                        currentCmdNo = result.nextCommandNo;
-                        result.nextCommandNo = -1;
-                    }
-
                     currentCmd = scriptReader.ReadByte();
                     string[] args = new string[config.commandArgsNum[currentCmd]];
                     for (int i = 0; i < args.Length; i++) {
@@ -283,6 +277,14 @@ namespace ScriptEngine {
                     commandManager.ProcessAtLoad(currentCmd, args, result);
 
                     currentCmdNo++;
+
+                    // The jump is applied before the loop test, so a save made on the command a
+                    // jump lands on stops the replay there and MainProcess runs that command.
+                    if (result.nextCommandNo != -1) {
+                        scriptReader.BaseStream.Seek(commandOffset[result.nextCommandNo], SeekOrigin.Begin);
+                        currentCmdNo = result.nextCommandNo;
+                        result.nextCommandNo = -1;
+                    }
                 }
             }
 
