@@ -17,6 +17,8 @@ public class BGMPlayer {
 
   // pauseBGM のフェードアウトが終わったか
   public bool hadFadeOut;
+  // stopBGM で止めている途中か止まったか
+  private bool isStopped;
 
   public BGMPlayer(AudioClip clip, Transform parent){
     this.bgmPlayer = new GameObject("BGMPlayer");
@@ -40,7 +42,11 @@ public class BGMPlayer {
     this.playerState.state = new FadeIn(this, kPauseFadeTime);
   }
 
+  // 止めている曲は一時停止しない (再開で戻らないように)
   public void pauseBGM(){
+    if(this.isStopped){
+      return;
+    }
     this.playerState.state = new FadeOut(this, kPauseFadeTime, () => {
       this.audioSource.Pause();
       this.hadFadeOut = true;
@@ -48,6 +54,7 @@ public class BGMPlayer {
   }
 
   public void stopBGM(float fadeTime){
+    this.isStopped = true;
     this.playerState.state = new FadeOut(this, fadeTime, () => this.audioSource.Stop());
   }
 

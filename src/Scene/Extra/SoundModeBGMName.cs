@@ -85,7 +85,7 @@ namespace Scene.Extra
                 //name = "BGM01"とかの形
                 var intName = int.Parse(gameObject.name.Replace("BGM", string.Empty));
                 Utility.Singleton<SoundPlayer>.Instance().PlayBGM(intName, 0.5f, false);
-                StartCoroutine(CheckSoundProgress());
+                progressCoroutine = StartCoroutine(CheckSoundProgress());
                 analyseCoroutine = StartCoroutine(parentScript.SoundAnalyse());
             }
         }
