@@ -13,7 +13,6 @@ namespace Tests
         const string Player = "show SoundPlayer(Clone)";
         const string Track = "click MainScript/Canvas/SoundMode1/BGMName/BGM0";
 
-
         // A line that waits for a click, with a voice or none.
         static string[] M(int id, int voice = 0) => C("Message", "m", voice + "", id + "");
 
