@@ -145,7 +145,7 @@ namespace Host {
                     var clips = source.oneShotClips.Select(c => c.name).ToList();
                     if(clips.Count == 0) clips.Add(source.clip != null ? source.clip.name : "-");
                     World.Output("audio " + PathOf(source.transform) + " clip=" + string.Join(",", clips) +
-                        " volume=" + F(source.volume));
+                        " volume=" + F(source.volume) + (source.panStereo != 0f ? " pan=" + F(source.panStereo) : string.Empty));
                 }
             }
         }

@@ -79,19 +79,21 @@ namespace Tests
         public void Job21_SoundPlayer_SavedVolumesNoVoiceAtZeroAThirdPlayBGMDropsTheOldestAndStopVoiceFades()
         {
             using var game = new GameRun();
-            game.Script(M(0), C("PlayBGM", "0", "2", "1"), C("PlaySE", "1", "0"), M(1, 1),
+            game.Script(M(0), C("PlayBGM", "0", "2", "1"), C("PlaySE", "1", "0"), C("ShowChara3", "0", "2", "1", "1"),
+                C("Generic1", "0"), M(1, 1),
                 C("PlayBGM", "1", "3", "1"), C("PlayBGM", "1", "4", "1"), C("StopVoice", "1"), C("Wait", "3"));
             string[] Play(string voice) => game.Run("Logo", "wait 3", "key Space", "wait 1",
                 "click MainScript/Canvas/Buttons/Option", "wait 2", "click /Canvas/Panel/SoundBGM/volume2",
                 "click /Canvas/Panel/SoundSE/volume3", "click /Canvas/Panel/SoundVoice/" + voice,
                 "click /Canvas/Panel/SoundSystemSE/volume4", "click /Canvas/Panel/Previous", "wait 2",
-                "click MainScript/Canvas/Buttons/Start", Player, "wait 3", "key Space", "wait 0.5", Player,
+                "click MainScript/Canvas/Buttons/Start", Player, "wait 3", "key Space", "wait 0.8", Player,
                 "key Space", "wait 0.5", Player).Split("\nscene ").Skip(1).ToArray();
 
             var shows = Play("volume3");
             Assert.Contains("SysSEPlayer clip=sys00 volume=0.80", shows[0]);
             Assert.Contains("SEPlayer clip=se01 volume=0.60", shows[1]);
-            Assert.Contains("VoicePlayer clip=001 volume=0.60", shows[1]);
+            // Generic1 0 turns the voice to the original character's side.
+            Assert.Contains("VoicePlayer clip=001 volume=0.60 pan=-1.00", shows[1]);
             Assert.Contains(Bgm(2, "0.40"), shows[1]);
             Assert.DoesNotContain("bgm02", shows[2]);
             Assert.Contains(Bgm(3, "0.00"), shows[2]);
