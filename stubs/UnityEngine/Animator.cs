@@ -14,7 +14,6 @@ namespace UnityEngine
     public struct AnimatorStateInfo
     {
         internal string state;
-        public float normalizedTime { get; internal set; }
         public bool IsName(string name) => state == name;
     }
 
@@ -57,11 +56,7 @@ namespace UnityEngine
                 pending = name;
         }
 
-        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
-        {
-            var length = states[current].length;
-            return new AnimatorStateInfo { state = current, normalizedTime = length > 0 ? stateTime / length : 0 };
-        }
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo { state = current };
 
         internal void Advance()
         {

@@ -101,7 +101,6 @@ namespace UnityEngine
         public Material(string name) { this.name = name; }
 
         public void SetFloat(string name, float value) => properties[name] = value;
-        public float GetFloat(string name) => properties.TryGetValue(name, out var v) && v is float f ? f : 0f;
         public void SetTexture(string name, Texture value) => properties[name] = value;
     }
 

@@ -124,8 +124,6 @@ namespace UnityEngine
             return t;
         }
 
-        public int GetSiblingIndex() => parentTransform != null ? parentTransform.children.IndexOf(this) : World.roots.IndexOf(gameObject);
-
         public void SetSiblingIndex(int index)
         {
             if (parentTransform != null)
