@@ -15,7 +15,7 @@ public class BGMPlayer {
   private AudioSource    audioSource;
   private BGMPlayerState playerState;
 
-  // pauseBGM のフェードアウトが終わったか
+  // pauseBGM で一時停止した (フェードアウトの途中も含む) か
   public bool hadFadeOut;
   // stopBGM で止めている途中か止まったか
   private bool isStopped;
@@ -35,7 +35,7 @@ public class BGMPlayer {
     this.playerState.state = new FadeIn(this, fadeTime);
   }
 
-  // pauseBGM でフェードアウトした曲を再開する
+  // pauseBGM で一時停止した曲を再開する
   public void playBGM(){
     this.hadFadeOut = false;
     this.audioSource.UnPause();
@@ -47,14 +47,13 @@ public class BGMPlayer {
     if(this.isStopped){
       return;
     }
-    this.playerState.state = new FadeOut(this, kPauseFadeTime, () => {
-      this.audioSource.Pause();
-      this.hadFadeOut = true;
-    });
+    this.hadFadeOut = true;
+    this.playerState.state = new FadeOut(this, kPauseFadeTime, () => this.audioSource.Pause());
   }
 
   public void stopBGM(float fadeTime){
     this.isStopped = true;
+    this.hadFadeOut = false;
     this.playerState.state = new FadeOut(this, fadeTime, () => this.audioSource.Stop());
   }
 

@@ -91,8 +91,8 @@ public class SoundPlayer : Singleton<SoundPlayer> {
   }
 
 	public bool PlayVoice(int id){
-    // The immediate stop silences the previous line even when this call then returns false. If
-    // that line is still playing, the stop also cancels its running fade.
+    // The immediate stop cancels the previous line's running fade and silences that line, even
+    // when this call then returns false.
     this.StopVoice(0f);
     var volume = Accessor.SystemData.GetVolumeVoice();
     if(volume == 0f){
@@ -113,20 +113,21 @@ public class SoundPlayer : Singleton<SoundPlayer> {
 	}
 
   /// <summary>
-  /// Does nothing when no voice is playing. A time of 0 stops at once and cancels any fade. A
-  /// positive time only lowers the volume from its current level to zero over that many seconds.
+  /// First cancels any running fade, even when the voice has ended; then does nothing when no
+  /// voice is playing. A time of 0 stops at once. A positive time only lowers the volume from its
+  /// current level to zero over that many seconds.
   /// </summary>
   public void StopVoice(float time = 0f){
+    if(this.voiceFadeoutCoroutine != null){
+      this.voiceScript.StopCoroutine(this.voiceFadeoutCoroutine);
+    }
+    this.voiceFadeoutCoroutine = null;
     if(!this.audioSourceVoice.isPlaying){
       return;
     }
 
     if(time == 0f){
       this.audioSourceVoice.Stop();
-      if(this.voiceFadeoutCoroutine != null){
-        this.voiceScript.StopCoroutine(this.voiceFadeoutCoroutine);
-      }
-      this.voiceFadeoutCoroutine = null;
     }
     else{
       var current_volume       = this.audioSourceVoice.volume;
@@ -163,7 +164,13 @@ public class SoundPlayer : Singleton<SoundPlayer> {
 		var clip = ScriptEngine.Parameter.GetSEById(id);
 		this.audioSourceSE.volume = Accessor.SystemData.GetVolumeSE();
 		this.audioSourceSE.loop = isLoop;
-		this.audioSourceSE.PlayOneShot(clip);
+		if(isLoop){
+			this.audioSourceSE.clip = clip;
+			this.audioSourceSE.Play();
+		}
+		else{
+			this.audioSourceSE.PlayOneShot(clip);
+		}
 		return true;
 	}
 
@@ -206,7 +213,7 @@ public class SoundPlayer : Singleton<SoundPlayer> {
   }
 
   public bool IsPlayingSEById(int id){
-    return false;
+    return this.audioSourceSE.isPlaying;
   }
 
 	/// <summary>

@@ -23,13 +23,14 @@ namespace Tests
         static string[] Go(string button, params string[] then) =>
             From(ToTitle, new[] { "click " + Title + button, "wait 3" }, then);
 
-        // Background, character and music, then a choice whose second answer jumps over the first.
+        // Background, character and music (paused until after B1), then a choice whose second answer
+        // jumps over the first.
         static readonly string[][] Branch =
         {
-            C("InteractUser", "1"), C("PlayBGM", "1.0", "2", "1"), C("ShowBg", "1.0", "0"), C("WipeIn", "1.0", "0"),
-            C("ShowChara3", "0", "2", "0", "1"), C("If2WithId", "A", "B", "6", "9"),
-            C("Message", "A1", "0", "0"), C("Message", "A2", "0", "1"), C("Jump", "11"),
-            C("Message", "B1", "0", "2"), C("Message", "B2", "0", "3"), C("Message", "END", "0", "4"),
+            C("InteractUser", "1"), C("PlayBGM", "1.0", "2", "1"), C("PauseBGM"), C("ShowBg", "1.0", "0"), C("WipeIn", "1.0", "0"),
+            C("ShowChara3", "0", "2", "0", "1"), C("If2WithId", "A", "B", "7", "10"),
+            C("Message", "A1", "0", "0"), C("Message", "A2", "0", "1"), C("Jump", "13"),
+            C("Message", "B1", "0", "2"), C("RestartBGM"), C("Message", "B2", "0", "3"), C("Message", "END", "0", "4"),
         };
 
         // Chooses B and saves at B2 in slot 4 (page 2, Data1).

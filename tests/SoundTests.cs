@@ -37,18 +37,25 @@ namespace Tests
         public void Job07_SoundCommands_CrossFadePauseRestartStopAndSEInAScenario()
         {
             var shows = Shows(new[] { C("PlayBGM", "0", "2", "1"), M(0), C("PlayBGM", "1", "3", "1"), M(1),
-                    C("PauseBGM"), C("PlaySE", "1", "0"), M(2), C("StopSEAll", "0"), C("RestartBGM"), M(3), C("StopBGM", "1"), M(4) },
-                Player, "key Space", "wait 0.5", Player, "wait 1", "key Space", "wait 0.6", Player,
-                "key Space", "wait 0.1", Player, "wait 0.5", Player, "key Space", "wait 0.5", Player, "wait 0.6", Player);
+                    C("PauseBGM"), C("PlaySE", "1", "0"), C("PlaySE", "2", "0"), C("StopSE", "1"), C("PlaySE", "3", "1"), M(2),
+                    C("StopSEAll", "0"), C("RestartBGM"), M(3), C("PauseBGM"), C("Wait", "0.2"), C("RestartBGM"), M(4),
+                    C("StopBGM", "1"), M(5), C("PlayBGM", "0", "2", "1"), C("PauseBGM"), M(6), C("StopBGM", "2"), C("RestartBGM"), M(7) },
+                Player, "key Space", "wait 0.5", Player, "wait 1", "key Space", "wait 0.6", Player, "wait 1", Player,
+                "key Space", "wait 0.1", Player, "wait 0.5", Player, "key Space", "wait 1", Player,
+                "key Space", "wait 0.5", Player, "key Space", "wait 1", "key Space", "wait 0.5", Player);
 
             Assert.Contains(Bgm(2, "1.00"), shows[0]);
             Assert.Matches(@"bgm02 volume=0\.[3-6].*\n.*bgm03 volume=0\.[3-6]", shows[1]);
+            // StopSE stops the effects playing; a looping one goes on past its length.
             Assert.DoesNotContain("clip=bgm", shows[2]);
-            Assert.Contains("SEPlayer clip=se01 volume=1.00", shows[2]);
-            Assert.DoesNotContain("se01", shows[3]);
-            Assert.Equal(Bgm(3, "1.00"), shows[4].Split('\n').Single(l => l.StartsWith("audio ")).Split('/')[1]);
-            Assert.Matches(@"bgm03 volume=0\.[3-6]", shows[5]);
-            Assert.DoesNotContain("audio ", shows[6]);
+            Assert.Contains("SEPlayer clip=se03 volume=1.00", shows[2]);
+            Assert.Contains("SEPlayer clip=se03 volume=1.00", shows[3]);
+            Assert.DoesNotContain("se03", shows[4]);
+            Assert.Equal(Bgm(3, "1.00"), shows[5].Split('\n').Single(l => l.StartsWith("audio ")).Split('/')[1]);
+            // A restart right after a pause brings the music back; a stopped track never comes back.
+            Assert.Contains(Bgm(3, "1.00"), shows[6]);
+            Assert.Matches(@"bgm03 volume=0\.[3-6]", shows[7]);
+            Assert.DoesNotContain("audio ", shows[8]);
         }
 
         [Fact]
@@ -81,13 +88,13 @@ namespace Tests
             using var game = new GameRun();
             game.Script(M(0), C("PlayBGM", "0", "2", "1"), C("PlaySE", "1", "0"), C("ShowChara3", "0", "2", "1", "1"),
                 C("Generic1", "0"), M(1, 1),
-                C("PlayBGM", "1", "3", "1"), C("PlayBGM", "1", "4", "1"), C("StopVoice", "1"), C("Wait", "3"));
+                C("PlayBGM", "1", "3", "1"), C("PlayBGM", "1", "4", "1"), C("StopVoice", "3"), C("Wait", "2.2"), M(2, 2));
             string[] Play(string voice) => game.Run("Logo", "wait 3", "key Space", "wait 1",
                 "click MainScript/Canvas/Buttons/Option", "wait 2", "click /Canvas/Panel/SoundBGM/volume2",
                 "click /Canvas/Panel/SoundSE/volume3", "click /Canvas/Panel/SoundVoice/" + voice,
                 "click /Canvas/Panel/SoundSystemSE/volume4", "click /Canvas/Panel/Previous", "wait 2",
                 "click MainScript/Canvas/Buttons/Start", Player, "wait 3", "key Space", "wait 0.8", Player,
-                "key Space", "wait 0.5", Player).Split("\nscene ").Skip(1).ToArray();
+                "key Space", "wait 0.5", Player, "wait 2.1", Player).Split("\nscene ").Skip(1).ToArray();
 
             var shows = Play("volume3");
             Assert.Contains("SysSEPlayer clip=sys00 volume=0.80", shows[0]);
@@ -98,7 +105,9 @@ namespace Tests
             Assert.DoesNotContain("bgm02", shows[2]);
             Assert.Contains(Bgm(3, "0.00"), shows[2]);
             Assert.Matches(@"bgm04 volume=0\.[1-3]", shows[2]);
-            Assert.Matches(@"VoicePlayer clip=001 volume=0\.[1-4]", shows[2]);
+            Assert.Matches(@"VoicePlayer clip=001 volume=0\.[1-5]", shows[2]);
+            // The next voice, after the last one ended, is not pulled down by its fade.
+            Assert.Contains("VoicePlayer clip=002 volume=0.60", shows[3]);
             Assert.DoesNotContain("clip=001", Play("Off")[1]);
         }
 

@@ -16,7 +16,9 @@ namespace ScriptEngine.Command
 
 		public void ProcessAtLoad(string[] args, ScriptEngine.Structures.CommandParameter param, ScriptEngine.Structures.CommandResult result)
 		{
-			// ここでは何もしない
+			if (null != param.reservedBGMInfo) {
+				param.reservedBGMInfo = Tuple.Create(param.reservedBGMInfo.Item1, param.reservedBGMInfo.Item2, false);
+			}
 		}
 	}
 }
