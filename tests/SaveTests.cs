@@ -24,13 +24,14 @@ namespace Tests
             From(ToTitle, new[] { "click " + Title + button, "wait 3" }, then);
 
         // Background, character and music (paused until after B1), then a choice whose second answer
-        // jumps over the first.
+        // jumps over the first; after B1, a choice with no option enabled jumps over a wrong line.
         static readonly string[][] Branch =
         {
             C("InteractUser", "1"), C("PlayBGM", "1.0", "2", "1"), C("PauseBGM"), C("ShowBg", "1.0", "0"), C("WipeIn", "1.0", "0"),
             C("ShowChara3", "0", "2", "0", "1"), C("If2WithId", "A", "B", "7", "10"),
-            C("Message", "A1", "0", "0"), C("Message", "A2", "0", "1"), C("Jump", "13"),
-            C("Message", "B1", "0", "2"), C("RestartBGM"), C("Message", "B2", "0", "3"), C("Message", "END", "0", "4"),
+            C("Message", "A1", "0", "0"), C("Message", "A2", "0", "1"), C("Jump", "16"),
+            C("Message", "B1", "0", "2"), C("RestartBGM"), C("If4WithVar", "1", "2", "3", "4", "e"), C("JumpIf", "e", "0", "15"),
+            C("Message", "誤", "0", "5"), C("Message", "B2", "0", "3"), C("Message", "END", "0", "4"),
         };
 
         // Chooses B and saves at B2 in slot 4 (page 2, Data1).

@@ -40,7 +40,7 @@ namespace Tests
         {
             using var game = new GameRun();
             var output = Play(game, "wait 5", "show", "key Space", "wait 1", Message, "key Return", "wait 1",
-                "click ScriptEngine/InteractionCanvas/If2/Button2", "wait 2", Display, "wait 8");
+                "click ScriptEngine/InteractionCanvas/If2/Button2", "wait 2", Display, "wait 8", "show Canvas");
             var shows = Shows(output);
             Assert.Contains("ImagePanel/Background(Clone) Image=bg00 a=1.00", shows[0]);
             Assert.Contains("ImagePanel/CharaImage CanvasGroup a=1.00", shows[0]);
@@ -51,6 +51,7 @@ namespace Tests
             Assert.Contains("args is 家でゆっくりしましょう。", output);
             Assert.DoesNotContain("一緒に", output);
             Assert.Contains("Scene: Staffroll", output);
+            Assert.Contains("Canvas/StaffRoll1/Image Image=staffroll1_ai2", shows[2]);
 
             // Space finishes a line being typed, Return goes on; ChangeScript runs the next script
             // from its start and nothing after it, and that script's ChangeScene 2 leaves.
@@ -78,9 +79,9 @@ namespace Tests
                 C("MessageWithSpeaker", "話す", "アイ", "1", "1"), C("ClearMessage"), C("Speaker", "名前"),
                 C("MessageFontSize", "30"), C("HideMessageOverlay"), Checkpoint,
                 C("ChangeMessageFrame", "0"), C("ShowSpeakerIcon", "2"), C("MessageWithSpeakerIcon", "アイコン", "1", "0", "2"),
-                C("HideSpeakerIcon"), C("MessageWithEffect", "効果", "0", "3"), Checkpoint, C("ChangeScene", "0"));
+                C("HideSpeakerIcon"), C("MessageWithEffect", "効果", "1", "3"), C("ChangeScene", "0"));
             var output = Play(game, "wait 2", Overlay, Display, "wait 0.5", Overlay, Display, "wait 1", Overlay,
-                "key Z", "wait 1", Overlay, Display, "wait 0.5", Display, "wait 1", Overlay, "key Z", "wait 2");
+                "key Z", "wait 1", Overlay, Display, "wait 0.5", Display, "wait 1", Overlay, Display, "wait 2");
             var shows = Shows(output);
             Assert.Contains("FrameWithName/Message Text=\"<color=red>赤</color>い海\\n二行目\"", shows[0]);
             Assert.Contains("FrameWithName/Message/Ruby(Clone) Text=\"うみ\"", shows[0]);
@@ -97,7 +98,9 @@ namespace Tests
             Assert.Contains("FrameWithImage/SpeakerIcon Image=(200x200) a=1.00", shows[3]);
             Assert.Contains("FrameWithImage/Message Text=\"アイコン\"", shows[3]);
             Assert.DoesNotContain("SpeakerIcon", shows[4]);
+            // The effect line plays no voice and waits for a click of its own.
             Assert.Contains("Message/TextEffect(Clone) Text=\"効\"", shows[4]);
+            Assert.DoesNotContain("VoicePlayer", shows[4]);
             Assert.DoesNotContain("Error:", output);
         }
 
@@ -105,7 +108,7 @@ namespace Tests
         public void Job05_PictureCommands_ShowAndHideBackgroundImageEffectAndWipe()
         {
             using var game = new GameRun();
-            game.Script(C("WipeIn", "0.5", "0"), C("ShowBg", "0.5", "1"), C("ShowImage", "1", "10", "20", "1", "1"),
+            game.Script(C("WipeIn", "0.5", "0"), C("ShowBg", "0.5", "2"), C("ShowBg", "0.5", "1"), C("ShowImage", "1", "10", "20", "1", "1"),
                 C("Effect", "0"), C("DisplayEffect", "0"), Checkpoint,
                 C("HideImage", "1", "1"), C("EffectStop", "0"), C("DisplayEffect", "1"), C("HideBg", "0.5"),
                 C("WipeOut", "0.5", "1"), Checkpoint, C("ChangeScene", "0"));
@@ -114,6 +117,8 @@ namespace Tests
             var shows = Shows(output);
             Assert.Contains("ImagePanel/Background(Clone) Image=bg01 a=1.00", shows[0]);
             Assert.Contains("ImagePanel/Image(Clone) Image=(200x200) a=1.00", shows[0]);
+            Assert.True(shows[0].IndexOf("Image(Clone)") > shows[0].IndexOf("Background(Clone)"));
+            Assert.Equal(1, Count(shows[0], "Background(Clone)"));
             Assert.Contains("ImagePanel/White", shows[0]);
             Assert.Contains("Wipe Image=- a=0.00", shows[1]);
             Assert.Contains("ImagePanel/Background(Clone) Image=- a=0.00", shows[2]);
@@ -151,14 +156,14 @@ namespace Tests
             using var game = new GameRun();
             var wrong = C("Message", "誤", "0", "0");
             game.Script(C("InteractUserObject", "0"), Checkpoint, C("InteractUserObject", "1"), C("Generic1", "3"),
-                C("InteractUser", "0"), C("DeclareVar", "v", "2"), C("JumpIf", "v", "2", "8"), wrong,
+                C("InteractUser", "0"), C("DeclareVar", "v", "2"), C("JumpIf", "v", "2", "8"), C("ChangeScene", "3"),
                 C("If2WithVar", "A", "B", "c"), C("JumpIf", "c", "2", "11"), wrong,
                 C("If2WithId", "X", "Y", "13", "12"), wrong,
                 C("If3WithVar", "P", "Q", "R", "d"), C("JumpIf", "d", "3", "16"), wrong,
                 C("If3WithId", "L", "M", "N", "17", "18", "17"), wrong,
                 C("DeclareVar", "enableif2", "1"), C("DeclareVar", "enableif4", "1"), C("If4WithVar", "1", "2", "3", "4", "e"),
                 C("JumpIf", "e", "4", "23"), wrong,
-                C("DisplayLink", "https://example.com/"), C("Message", "正", "0", "0"), C("Wait", "2"), C("ChangeScene", "3"));
+                C("DisplayLink", "https://example.com/"), C("Message", "正", "0", "0"), C("Wait", "2"), C("Jump", "7"));
             var ifs = "click ScriptEngine/InteractionCanvas/If";
             var output = Play(game, "wait 4", "show ScriptEngine/InteractionCanvas", "key Z", "wait 1", "show ScriptEngine/InteractionCanvas",
                 ifs + "2/Button2", "wait 1", ifs + "2/Button1", "wait 1", ifs + "3/Button3", "wait 1", ifs + "3/Button2", "wait 1",
@@ -173,7 +178,8 @@ namespace Tests
             Assert.Contains("If4/Button1 Image=- a=1.00 Button i=False", shows[2]);
             Assert.Contains("If4/Button4 Image=- a=1.00 Button i=True", shows[2]);
             Assert.DoesNotContain("誤", output);
-            // The first click after the link opens it, the second one goes on; Wait holds the scene.
+            // The first click after the link opens it, the second one goes on; Wait holds the scene,
+            // then the last command's jump reaches the ChangeScene.
             Assert.True(output.IndexOf("OpenURL: https://example.com/") < output.IndexOf("command id is Wait args"));
             Assert.StartsWith("Scenario", shows[3]);
             Assert.True(output.IndexOf("Scene: Extra") > output.LastIndexOf("scene Scenario"));
@@ -186,7 +192,7 @@ namespace Tests
             using var game = new GameRun();
             game.Script(C("Message", "一", "0", "0"), C("ClearMessage"), C("Message", "二", "0", "1"), C("ClearMessage"),
                 C("Message", "三", "0", "2"), C("Message", "一", "0", "0"), C("Message", "四", "0", "3"),
-                C("Message", "五", "0", "4"), C("ChangeScene", "0"));
+                C("Message", "五", "0", "4"), C("Message", "六", "0", "5"), C("ChangeScene", "0"));
             var page = "click ScriptEngine/OverlayCanvas/BacklogOverlay/Page";
             var scroll = "scroll ScriptEngine/InteractionCanvas/Interaction/Display ";
             var output = Play(game, "wait 2", Display, "wait 0.5", Display, "wait 0.5",
@@ -216,6 +222,8 @@ namespace Tests
             Assert.Contains("Message Text=\"三\\n一\\n四\"", shows[8]);
             Assert.Contains("Message Text=\"三\\n一\\n四\"", shows[9]);
             Assert.Contains("Message Text=\"三\\n一\\n四\\n五\"", shows[10]);
+            // The click that ends Auto leaves the next line waiting for a click of its own.
+            Assert.DoesNotContain("ChangeScene", output);
             Assert.DoesNotContain("Error:", output);
         }
 

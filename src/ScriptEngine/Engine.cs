@@ -176,12 +176,13 @@ namespace ScriptEngine {
                 }
 
                 // メイン処理
-                while (currentCmdNo < totalCmdNum) {
+                while (currentCmdNo < totalCmdNum || result.nextCommandNo != -1) {
 
                     // コマンド番号が遷移していたら移動する
                     if (result.nextCommandNo != -1) {
                         // A jump is applied at the top of the next pass, so it overrides the
-                        // currentCmdNo++ done after the jumping command. Example: command 12 sets
+                        // currentCmdNo++ done after the jumping command; the loop goes on while a
+                        // jump is pending, even after the last command. Example: command 12 sets
                         // nextCommandNo to 40; the loop increments to 13, then seeks to offset[40]
                         // and sets currentCmdNo to 40. Resetting it to -1 keeps the jump from
                         // repeating.

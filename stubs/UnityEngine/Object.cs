@@ -46,6 +46,12 @@ namespace UnityEngine
                 World.pendingDestroy.Add(obj);
         }
 
+        public static void DestroyImmediate(Object obj)
+        {
+            if (obj)
+                World.DestroyNow(obj);
+        }
+
         public static void DontDestroyOnLoad(Object obj)
         {
             var go = obj as GameObject ?? (obj as Component)?.gameObject;

@@ -247,7 +247,7 @@ namespace UnityEngine
             });
         }
 
-        static void DestroyNow(Object o)
+        internal static void DestroyNow(Object o)
         {
             if (o.destroyed)
                 return;

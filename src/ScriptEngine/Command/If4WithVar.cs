@@ -69,6 +69,7 @@ namespace ScriptEngine.Command
 
             if (!enableif1 && !enableif2 && !enableif3 && !enableif4)
             {
+                param.variableMap[args[4]] = "0";
                 return;
             }
 

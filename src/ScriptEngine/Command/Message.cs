@@ -147,6 +147,11 @@ namespace ScriptEngine.Command
                 yield return null;
             }
 
+            if (auto_read_switch != null)
+            {
+                GameObject.FindWithTag("ScriptEngine").GetComponent<Engine>().StopCoroutine(auto_read_switch);
+            }
+
             Accessor.SystemData.SetFlagAlreadyRead(Utility.Singleton<StaticData>.Instance().currentScenarioID, text_id);
             Accessor.SystemData.Save();
         }

@@ -21,8 +21,9 @@ namespace ScriptEngine.Command
             }
             else
             {
-                yield return StartCoroutine(new Message().Process(args, param, result));
+                yield return StartCoroutine(new Message().Process(new string[] { args[0], "0", args[2] }, param, result));
             }
+            param.isClick = false;
 
             GameObject ui_message = GameObject.FindWithTag("UI_Message");
 

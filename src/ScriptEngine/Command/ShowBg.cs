@@ -39,7 +39,7 @@ namespace ScriptEngine.Command
 
             if (background != null)
             {
-                Destroy(background);
+                DestroyImmediate(background);
             }
         }
 
