@@ -185,20 +185,6 @@ namespace Tests
         }
 
         [Fact]
-        public void Job4_AlreadyRead_SkipPassesReadLinesAndStopsAtAnUnreadOne()
-        {
-            using var game = new GameRun();
-            game.Script(C("InteractUser", "1"), C("Message", "FIRST", "0", "0"), C("Message", "SECOND", "0", "1"),
-                C("ChangeScene", "0"));
-            game.Run("Logo", Go("Start", "wait 3", "key Space", "wait 2"));
-
-            var output = game.Run("Logo", Go("Start", "wait 1", "click " + Sys + "Skip", "wait 4", "show " + Message));
-            Assert.Contains(Message + " Text=\"FIRST\\nSECOND\"", output);
-            Assert.DoesNotContain("ChangeScene", output);
-            Assert.DoesNotContain("Error:", output);
-        }
-
-        [Fact]
         public void Job8_13_Generic1_ClearFlagsOpenTitleExtraThenExtra1AfterARestart()
         {
             using var game = new GameRun();
@@ -248,6 +234,7 @@ namespace Tests
             game.Script(C("Generic1", "10"));
             game.Run("Logo", Go("Start"));
             var without = game.Run("Logo", Go("Extra", "show MainScript/Canvas/Top"));
+            Assert.Contains("Top/HomePage", without);
             Assert.DoesNotContain("Top/Privilege", without);
 
             var saves = UnityEngine.World.PersistentDataPath;

@@ -180,6 +180,7 @@ namespace Tests
             Assert.DoesNotContain("誤", output);
             // The first click after the link opens it, the second one goes on; Wait holds the scene,
             // then the last command's jump reaches the ChangeScene.
+            Assert.Contains("OpenURL: https://example.com/", output);
             Assert.True(output.IndexOf("OpenURL: https://example.com/") < output.IndexOf("command id is Wait args"));
             Assert.StartsWith("Scenario", shows[3]);
             Assert.True(output.IndexOf("Scene: Extra") > output.LastIndexOf("scene Scenario"));

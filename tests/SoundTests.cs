@@ -78,8 +78,9 @@ namespace Tests
         [Fact]
         public void Job15_SoundMode_AfterSwitchingTracksASecondClickStopsTheNewOne()
         {
-            var shows = SoundMode(Track + "2", "wait 1", Track + "3", "wait 1", Track + "3", "wait 1", Player);
-            Assert.DoesNotContain("audio ", shows[0]);
+            var shows = SoundMode(Track + "2", "wait 1", Track + "3", "wait 1", Player, Track + "3", "wait 1", Player);
+            Assert.Contains(Bgm(3, "1.00"), shows[0]);
+            Assert.DoesNotContain("audio ", shows[1]);
         }
 
         [Fact]

@@ -161,15 +161,6 @@ namespace Tests
         }
 
         [Fact]
-        public void Job16_Privilege_HiddenWithoutItsFlag()
-        {
-            using var game = new GameRun();
-            var output = ToExtra(game, "show " + Top);
-            Assert.Contains(Top + "/HomePage", output);
-            Assert.DoesNotContain("Privilege", output);
-        }
-
-        [Fact]
         public void Job17_Staffroll_AfterTheStartRoute_PicturesMusicHeldKeyExtraMessage_ThenTitleOpensExtra()
         {
             using var game = new GameRun();

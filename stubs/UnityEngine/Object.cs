@@ -71,10 +71,6 @@ namespace UnityEngine
         public Transform transform { get; }
         public GameObject gameObject => this;
 
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         public GameObject(string name, params Type[] components)
         {
             this.name = name;
@@ -152,8 +148,6 @@ namespace UnityEngine
         public void SendMessage(string methodName, object value) => Send(methodName, value, true, SendMessageOptions.RequireReceiver);
         public void SendMessage(string methodName, SendMessageOptions options) => Send(methodName, null, false, options);
         public void SendMessage(string methodName, object value, SendMessageOptions options) => Send(methodName, value, true, options);
-        public void BroadcastMessage(string methodName) => Broadcast(methodName, null, false, SendMessageOptions.RequireReceiver);
-        public void BroadcastMessage(string methodName, object value) => Broadcast(methodName, value, true, SendMessageOptions.RequireReceiver);
         public void BroadcastMessage(string methodName, SendMessageOptions options) => Broadcast(methodName, null, false, options);
         public void BroadcastMessage(string methodName, object value, SendMessageOptions options) => Broadcast(methodName, value, true, options);
 

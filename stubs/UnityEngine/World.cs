@@ -421,7 +421,6 @@ namespace UnityEngine
         // The nearest object from the target upward with a handler T or an EventTrigger entry of that type receives it.
         static void Dispatch<T>(GameObject target, EventTriggerType type, PointerEventData data, Action<T, PointerEventData> call)
         {
-            data.position = Input.mousePosition;
             for (var t = target.transform; t != null; t = t.parent)
             {
                 var handlers = call == null ? new T[0] : t.GetComponents<T>().Where(h => !(h is Behaviour b) || b.enabled).ToArray();

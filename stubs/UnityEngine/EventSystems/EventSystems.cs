@@ -29,7 +29,6 @@ namespace UnityEngine.EventSystems
 
     public class PointerEventData : BaseEventData
     {
-        public Vector2 position { get; set; }
         public Vector2 scrollDelta { get; set; }
     }
 
