@@ -163,8 +163,8 @@ public class SoundPlayer : Singleton<SoundPlayer> {
 	public bool PlaySE (int id, bool isLoop){
 		var clip = ScriptEngine.Parameter.GetSEById(id);
 		this.audioSourceSE.volume = Accessor.SystemData.GetVolumeSE();
-		this.audioSourceSE.loop = isLoop;
 		if(isLoop){
+			this.audioSourceSE.loop = isLoop;
 			this.audioSourceSE.clip = clip;
 			this.audioSourceSE.Play();
 		}

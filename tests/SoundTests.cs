@@ -37,7 +37,7 @@ namespace Tests
         public void Job07_SoundCommands_CrossFadePauseRestartStopAndSEInAScenario()
         {
             var shows = Shows(new[] { C("PlayBGM", "0", "2", "1"), M(0), C("PlayBGM", "1", "3", "1"), M(1),
-                    C("PauseBGM"), C("PlaySE", "1", "0"), C("PlaySE", "2", "0"), C("StopSE", "1"), C("PlaySE", "3", "1"), M(2),
+                    C("PauseBGM"), C("PlaySE", "1", "0"), C("PlaySE", "2", "0"), C("StopSE", "1"), C("PlaySE", "3", "1"), C("PlaySE", "0", "0"), M(2),
                     C("StopSEAll", "0"), C("RestartBGM"), M(3), C("PauseBGM"), C("Wait", "0.2"), C("RestartBGM"), M(4),
                     C("StopBGM", "1"), M(5), C("PlayBGM", "0", "2", "1"), C("PauseBGM"), M(6), C("StopBGM", "2"), C("RestartBGM"), M(7) },
                 Player, "key Space", "wait 0.5", Player, "wait 1", "key Space", "wait 0.6", Player, "wait 1", Player,
@@ -46,9 +46,10 @@ namespace Tests
 
             Assert.Contains(Bgm(2, "1.00"), shows[0]);
             Assert.Matches(@"bgm02 volume=0\.[3-6].*\n.*bgm03 volume=0\.[3-6]", shows[1]);
-            // StopSE stops the effects playing; a looping one goes on past its length.
+            // StopSE stops the effects playing; a looping one goes on past its length, and past the
+            // end of an effect played once after it.
             Assert.DoesNotContain("clip=bgm", shows[2]);
-            Assert.Contains("SEPlayer clip=se03 volume=1.00", shows[2]);
+            Assert.Contains("SEPlayer clip=se00 volume=1.00", shows[2]);
             Assert.Contains("SEPlayer clip=se03 volume=1.00", shows[3]);
             Assert.DoesNotContain("se03", shows[4]);
             Assert.Equal(Bgm(3, "1.00"), shows[5].Split('\n').Single(l => l.StartsWith("audio ")).Split('/')[1]);
