@@ -189,7 +189,8 @@ public class SoundPlayer : Singleton<SoundPlayer> {
           t => {
             this.audioSourceSE.volume = t * current_volume;
             return false;
-          }));
+          },
+          () => this.audioSourceSE.Stop()));
     }
   }
 
@@ -208,7 +209,8 @@ public class SoundPlayer : Singleton<SoundPlayer> {
         t => {
           this.audioSourceSE.volume = t * current_volume;
           return false;
-        }));
+        },
+        () => this.audioSourceSE.Stop()));
     }
   }
 
