@@ -13,9 +13,6 @@ using UnityEngine.UI;
 namespace Host {
     public static class Program {
         public static void Main(string[] args) {
-            CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
-            CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
-
             var data = Environment.GetEnvironmentVariable("GAME_DATA");
             if(string.IsNullOrEmpty(data)) data = AppContext.BaseDirectory;
             var save = Environment.GetEnvironmentVariable("GAME_SAVE");
@@ -46,7 +43,7 @@ namespace Host {
             switch(command) {
                 case "wait":
                     float seconds;
-                    if(float.TryParse(rest, out seconds)) World.Run(seconds);
+                    if(float.TryParse(rest, NumberStyles.Float, CultureInfo.InvariantCulture, out seconds)) World.Run(seconds);
                     else Say("wait needs seconds: " + line);
                     break;
                 case "click": Pointer(rest, World.Click); break;
@@ -55,7 +52,7 @@ namespace Host {
                 case "scroll": {
                     var last = rest.LastIndexOf(' ');
                     float dy;
-                    if(last < 0 || !float.TryParse(rest.Substring(last + 1), out dy)) {
+                    if(last < 0 || !float.TryParse(rest.Substring(last + 1), NumberStyles.Float, CultureInfo.InvariantCulture, out dy)) {
                         Say("scroll needs a path and a step: " + line);
                         break;
                     }

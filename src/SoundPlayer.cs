@@ -31,6 +31,7 @@ public class SoundPlayer : Singleton<SoundPlayer> {
   private List<AudioClip> audioClipSysSE = new List<AudioClip>();
   private int             currentBGMId = -1;
   private Coroutine       voiceFadeoutCoroutine;
+  private Coroutine       seFadeoutCoroutine;
   private BGMPlayer       currentBGMPlayer;
   private BGMPlayer       fadeOutBGMPlayer;
 
@@ -161,6 +162,10 @@ public class SoundPlayer : Singleton<SoundPlayer> {
   }
 
 	public bool PlaySE (int id, bool isLoop){
+		// An effect still fading out stops here, so that its fade does not lower the new one.
+		if(this.seFadeoutCoroutine != null){
+			this.StopSEAll(0.0f);
+		}
 		var clip = ScriptEngine.Parameter.GetSEById(id);
 		this.audioSourceSE.volume = Accessor.SystemData.GetVolumeSE();
 		if(isLoop){
@@ -175,6 +180,10 @@ public class SoundPlayer : Singleton<SoundPlayer> {
 	}
 
   public void StopSE(int id, float time = 0.0f){
+    if(this.seFadeoutCoroutine != null){
+      this.seScript.StopCoroutine(this.seFadeoutCoroutine);
+    }
+    this.seFadeoutCoroutine = null;
     if(time == 0.0f){
       this.audioSourceSE.Stop();
     }
@@ -184,17 +193,24 @@ public class SoundPlayer : Singleton<SoundPlayer> {
         return;
       }
 
-      this.seScript.StartCoroutine(CoroutineUtil.Lerp(
+      this.seFadeoutCoroutine = this.seScript.StartCoroutine(CoroutineUtil.Lerp(
           1f, 0f, time,
           t => {
             this.audioSourceSE.volume = t * current_volume;
             return false;
           },
-          () => this.audioSourceSE.Stop()));
+          () => {
+            this.seFadeoutCoroutine = null;
+            this.audioSourceSE.Stop();
+          }));
     }
   }
 
   public void StopSEAll(float time = 0.0f){
+    if(this.seFadeoutCoroutine != null){
+      this.seScript.StopCoroutine(this.seFadeoutCoroutine);
+    }
+    this.seFadeoutCoroutine = null;
     if(time == 0.0f){
       this.audioSourceSE.Stop();
     }
@@ -204,13 +220,16 @@ public class SoundPlayer : Singleton<SoundPlayer> {
         return;
       }
 
-      this.seScript.StartCoroutine(CoroutineUtil.Lerp(
+      this.seFadeoutCoroutine = this.seScript.StartCoroutine(CoroutineUtil.Lerp(
         1f, 0f, time,
         t => {
           this.audioSourceSE.volume = t * current_volume;
           return false;
         },
-        () => this.audioSourceSE.Stop()));
+        () => {
+          this.seFadeoutCoroutine = null;
+          this.audioSourceSE.Stop();
+        }));
     }
   }
 

@@ -19,6 +19,8 @@ namespace Tests
     {
         public readonly string Dir = Directory.CreateTempSubdirectory("game").FullName;
         string dataDir;
+        /// The locale the host runs in (LC_ALL), or null for the machine's own.
+        public string Locale;
 
         static string Built(string name) => Path.Combine(AppContext.BaseDirectory, name);
 
@@ -34,6 +36,7 @@ namespace Tests
                 StandardOutputEncoding = Encoding.UTF8,
             };
             if (dataDir != null) start.Environment["GAME_DATA"] = dataDir;
+            if (Locale != null) start.Environment["LC_ALL"] = Locale;
             using var process = Process.Start(start);
             var error = process.StandardError.ReadToEndAsync();
             process.StandardInput.Write(string.Join("\n", commands) + "\n");

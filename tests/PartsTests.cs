@@ -112,7 +112,7 @@ namespace Tests
         {
             var data = Blob("Config.bytes");
             var c = Parser.Config(data);
-            Assert.Equal("1 1 1 1 1 1 2 1 1 1 1 2 2 5 2 1 0 4 3 4 3 6 2 0 2 3 1 2 1 3 3 4 4 6 5 3 0 0 1 2 1 1 1 1 1 1 0 0 1 3 4 4 3 1",
+            Assert.Equal("1 1 1 1 1 1 2 1 1 1 2 2 2 5 2 1 0 4 3 4 3 6 2 0 2 3 1 2 1 3 3 4 4 6 5 3 0 0 1 2 1 1 1 1 1 1 0 0 1 3 4 4 3 1",
                 Join(c.commandArgsNum));
             Assert.Equal("1 scenario01 0 24 0.05 2 800 600 300 600 0.5 0.1 0.3 0.05 0.3 0.8 0.3 30", Invariant($"{c.textOverlayType} {
                 c.startScriptName} {c.startScriptId} {c.defaultFontSize} {c.defaultTextSpeed} {c.autoTextInterval} {c.bgWidth} {
@@ -135,6 +135,21 @@ namespace Tests
                 Join(new[] { p.character.Length, p.characterFace.Length, p.imageFilepath.Length }.Select(n => n + "")
                     .Concat(new[] { p.bg, p.se, p.sysse, p.bgm }.Select(t => t.Length + ":" + t.Last()))
                     .Concat(p.characterPosition.Select(f => Invariant($"{f}"))).Concat(p.sceneName).Concat(p.scenarioID)));
+            // A decimal cell reads the same where the system writes a decimal comma.
+            var cell = new byte[] { 6 }.Concat(System.Text.Encoding.Unicode.GetBytes("150")).ToArray();
+            var at = Enumerable.Range(0, data.Length).Single(i => data.Skip(i).Take(7).SequenceEqual(cell));
+            var decimalCell = data[..at].Concat(new byte[] { 10 }).Concat(System.Text.Encoding.Unicode.GetBytes("150.5"))
+                .Concat(data[(at + 7)..]).ToArray();
+            var culture = System.Globalization.CultureInfo.CurrentCulture;
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                Assert.Equal(150.5f, Parser.Parameter(decimalCell).characterPosition[3]);
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.CurrentCulture = culture;
+            }
             Assert.Throws<IndexOutOfRangeException>(() => Parser.Parameter(data[..(data.Length / 2)]));
             var name = new byte[] { 6 }.Concat(System.Text.Encoding.Unicode.GetBytes("BGM")).ToArray();
             data[Enumerable.Range(0, data.Length).Single(i => data.Skip(i).Take(7).SequenceEqual(name)) + 5] = (byte)'X';

@@ -24,20 +24,23 @@ namespace Tests
             From(ToTitle, new[] { "click " + Title + button, "wait 3" }, then);
 
         // Background, character and music (paused until after B1), then a choice whose second answer
-        // jumps over the first; after B1, a choice with no option enabled jumps over a wrong line.
+        // jumps over the first; after B1, the characters move (one shown twice), and a choice with no
+        // option enabled jumps over a wrong line.
         static readonly string[][] Branch =
         {
             C("InteractUser", "1"), C("PlayBGM", "1.0", "2", "1"), C("PauseBGM"), C("ShowBg", "1.0", "0"), C("WipeIn", "1.0", "0"),
             C("ShowChara3", "0", "2", "0", "1"), C("If2WithId", "A", "B", "7", "10"),
-            C("Message", "A1", "0", "0"), C("Message", "A2", "0", "1"), C("Jump", "16"),
-            C("Message", "B1", "0", "2"), C("RestartBGM"), C("If4WithVar", "1", "2", "3", "4", "e"), C("JumpIf", "e", "0", "15"),
+            C("Message", "A1", "0", "0"), C("Message", "A2", "0", "1"), C("Jump", "20"),
+            C("Message", "B1", "0", "2"), C("ShowChara3", "0", "4", "0", "1"), C("ShowChara", "1", "0", "1", "0"),
+            C("ShowChara", "1", "0", "3", "1"), C("ShowChara", "1", "0", "0", "1"),
+            C("RestartBGM"), C("If4WithVar", "1", "2", "3", "4", "e"), C("JumpIf", "e", "0", "19"),
             C("Message", "誤", "0", "5"), C("Message", "B2", "0", "3"), C("Message", "END", "0", "4"),
         };
 
         // Chooses B and saves at B2 in slot 4 (page 2, Data1).
         static readonly string[] SaveAtB2 =
         {
-            "click ScriptEngine/InteractionCanvas/If2/Button2", "wait 2", "key Space", "wait 2",
+            "click ScriptEngine/InteractionCanvas/If2/Button2", "wait 2", "key Space", "wait 3",
             "click " + Sys + "Save", "wait 3", "click " + Panel + "Pages/page2", "click " + Panel + "Data1",
             "click " + Panel + "Return", "wait 3",
         };
@@ -46,7 +49,7 @@ namespace Tests
         {
             Assert.Contains(Message + " Text=\"B1\\nB2\"", output);
             Assert.Contains("ImagePanel/Background(Clone) Image=bg00 a=1.00", output);
-            Assert.Contains("ImagePanel/CharaImage CanvasGroup a=1.00", output);
+            Assert.Equal(2, Regex.Matches(output, "ImagePanel/CharaImage CanvasGroup a=1.00").Count);
             Assert.Contains("audio SoundPlayer(Clone)/BGMPlayer clip=bgm02 volume=1.00", output);
             Assert.DoesNotContain("Error:", output);
         }

@@ -109,11 +109,11 @@ namespace Tests
         {
             using var game = new GameRun();
             game.Script(C("WipeIn", "0.5", "0"), C("ShowBg", "0.5", "2"), C("ShowBg", "0.5", "1"), C("ShowImage", "1", "10", "20", "1", "1"),
-                C("Effect", "0"), C("DisplayEffect", "0"), Checkpoint,
-                C("HideImage", "1", "1"), C("EffectStop", "0"), C("DisplayEffect", "1"), C("HideBg", "0.5"),
-                C("WipeOut", "0.5", "1"), Checkpoint, C("ChangeScene", "0"));
+                C("Effect", "0"), C("DisplayEffect", "0", "0"), Checkpoint,
+                C("HideImage", "1", "1"), C("EffectStop", "0"), C("DisplayEffect", "1", "0"), C("HideBg", "0.5"),
+                C("WipeOut", "0.5", "1"), Checkpoint, C("DisplayEffect", "0", "0"), C("DisplayEffect", "0", "1"), C("ChangeScene", "0"));
             var output = Play(game, "wait 5", Pictures, Overlay + "/Wipe", "key Z", "wait 3", Pictures, Overlay + "/Wipe",
-                "key Z", "wait 2");
+                "key Z", "wait 0.2", "show SceneManager", "wait 2");
             var shows = Shows(output);
             Assert.Contains("ImagePanel/Background(Clone) Image=bg01 a=1.00", shows[0]);
             Assert.Contains("ImagePanel/Image(Clone) Image=(200x200) a=1.00", shows[0]);
@@ -125,6 +125,10 @@ namespace Tests
             Assert.DoesNotContain("Image(Clone)", shows[2]);
             Assert.DoesNotContain("White", shows[2]);
             Assert.Contains("Wipe Image=- a=1.00", shows[3]);
+            // The vibration goes on at once without its wait flag and holds the script with it.
+            var pair = output.IndexOf("DisplayEffect args is 0,0\nLog: CommandProcess: command id is DisplayEffect args is 0,1");
+            Assert.True(pair > 0);
+            Assert.InRange(output.IndexOf("\nscene ", pair), pair, output.IndexOf("ChangeScene args", pair));
             Assert.DoesNotContain("Error:", output);
         }
 
@@ -136,8 +140,11 @@ namespace Tests
                 C("CharaOrder", "3"), Checkpoint,
                 C("HideChara", "3", "1"), C("ShowChara", "1", "2", "1", "1"), C("ShowChara2", "2", "3", "0"),
                 C("ChangeFace2", "2", "0", "6", "9", "35", "1"), C("CharaEffect", "1", "0"), C("CharaEffectReplace", "1", "4", "0"),
-                C("HideChara", "4", "1"), Checkpoint, C("HideCharaAll"), Checkpoint, C("ChangeScene", "0"));
-            var output = Play(game, "wait 5", Pictures, "key Z", "wait 6", Pictures, "key Z", "wait 2", Pictures, "key Z", "wait 2");
+                C("HideChara", "4", "1"), Checkpoint, C("ShowChara3", "5", "1", "0", "1"), C("ShowChara", "6", "0", "0", "0"),
+                C("ShowChara", "6", "0", "2", "1"), C("ShowChara", "6", "0", "0", "1"), Checkpoint, C("HideCharaAll"), Checkpoint,
+                C("ChangeScene", "0"));
+            var output = Play(game, "wait 5", Pictures, "key Z", "wait 6", Pictures, "key Z", "wait 3", Pictures,
+                "key Z", "wait 2", Pictures, "key Z", "wait 2");
             var shows = Shows(output);
             // The ShowChara3 character, shown first, has its face now and is drawn last.
             Assert.Equal(2, Count(shows[0], "ImagePanel/CharaImage CanvasGroup a=1.00"));
@@ -146,7 +153,9 @@ namespace Tests
             Assert.Equal(2, Count(shows[1], "ImagePanel/CharaImage CanvasGroup a=1.00"));
             Assert.DoesNotContain("Body/Face", shows[1]);
             Assert.Contains("CharaImage/faceparts3 Image=(300x600) a=1.00", shows[1]);
-            Assert.DoesNotContain("CharaImage", shows[2]);
+            // A character shown again at another place, or queued twice, moves there.
+            Assert.Equal(3, Count(shows[2], "ImagePanel/CharaImage CanvasGroup a=1.00"));
+            Assert.DoesNotContain("CharaImage", shows[3]);
             Assert.DoesNotContain("Error:", output);
         }
 
@@ -185,6 +194,11 @@ namespace Tests
             Assert.StartsWith("Scenario", shows[3]);
             Assert.True(output.IndexOf("Scene: Extra") > output.LastIndexOf("scene Scenario"));
             Assert.DoesNotContain("Error:", output);
+
+            // A script's decimal times read the same where the system writes a decimal comma.
+            game.Locale = "de_DE.UTF-8";
+            game.Script(C("Wait", "0.5"), C("ChangeScene", "0"));
+            Assert.Equal(2, Count(Play(game, "wait 1"), "Scene: Title"));
         }
 
         [Fact]

@@ -40,10 +40,12 @@ namespace Tests
                     C("PauseBGM"), C("PlaySE", "1", "0"), C("PlaySE", "2", "0"), C("StopSE", "1"), C("PlaySE", "3", "1"), C("PlaySE", "0", "0"), M(2),
                     C("StopSEAll", "0"), C("RestartBGM"), M(3), C("PauseBGM"), C("Wait", "0.2"), C("RestartBGM"), M(4),
                     C("StopBGM", "1"), M(5), C("PlayBGM", "0", "2", "1"), C("PauseBGM"), M(6), C("StopBGM", "2"), C("RestartBGM"), M(7),
-                    C("PlaySE", "3", "1"), C("StopSEAll", "0.5"), C("Wait", "1"), C("PlaySE", "0", "0"), M(8) },
+                    C("PlaySE", "3", "1"), C("StopSEAll", "0.5"), C("Wait", "1"), C("PlaySE", "0", "0"), M(8),
+                    C("PlaySE", "3", "1"), C("StopSEAll", "1"), C("PlaySE", "0", "0"), M(9) },
                 Player, "key Space", "wait 0.5", Player, "wait 1", "key Space", "wait 0.6", Player, "wait 1", Player,
                 "key Space", "wait 0.1", Player, "wait 0.5", Player, "key Space", "wait 1", Player,
-                "key Space", "wait 0.5", Player, "key Space", "wait 1", "key Space", "wait 0.5", Player, "key Space", "wait 2.2", Player);
+                "key Space", "wait 0.5", Player, "key Space", "wait 1", "key Space", "wait 0.5", Player, "key Space", "wait 2.2", Player,
+                "key Space", "wait 0.3", Player);
 
             Assert.Contains(Bgm(2, "1.00"), shows[0]);
             Assert.Matches(@"bgm02 volume=0\.[3-6].*\n.*bgm03 volume=0\.[3-6]", shows[1]);
@@ -60,6 +62,9 @@ namespace Tests
             Assert.DoesNotContain("audio ", shows[8]);
             // A looping effect that StopSEAll fades out stays out after the next effect.
             Assert.DoesNotContain("se03", shows[9]);
+            // An effect played during that fade ends the faded one and keeps its own volume.
+            Assert.Contains("SEPlayer clip=se00 volume=1.00", shows[10]);
+            Assert.DoesNotContain("se03", shows[10]);
         }
 
         [Fact]

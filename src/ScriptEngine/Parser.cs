@@ -158,10 +158,10 @@ namespace ScriptEngine {
             param.characterBodyHeight = map["キャラクタ"][2].Select(e => int.Parse(e)).ToArray();
             param.characterFaceWidth = map["キャラクタ"][3].Select(e => int.Parse(e)).ToArray();
             param.characterFaceHeight = map["キャラクタ"][4].Select(e => int.Parse(e)).ToArray();
-            param.characterBodyOfsX = map["キャラクタ"][5].Select(e => float.Parse(e)).ToArray();
-            param.characterBodyOfsY = map["キャラクタ"][6].Select(e => float.Parse(e)).ToArray();
-            param.characterFaceOfsX = map["キャラクタ"][7].Select(e => float.Parse(e)).ToArray();
-            param.characterFaceOfsY = map["キャラクタ"][8].Select(e => float.Parse(e)).ToArray();
+            param.characterBodyOfsX = map["キャラクタ"][5].Select(e => float.Parse(e, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+            param.characterBodyOfsY = map["キャラクタ"][6].Select(e => float.Parse(e, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+            param.characterFaceOfsX = map["キャラクタ"][7].Select(e => float.Parse(e, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+            param.characterFaceOfsY = map["キャラクタ"][8].Select(e => float.Parse(e, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
             param.characterFace = map["表情"][0].ToArray();
             param.imageFilepath = map["画像"][0].ToArray();
             param.imageWidth = map["画像"][1].Select(e => int.Parse(e)).ToArray();
@@ -171,7 +171,7 @@ namespace ScriptEngine {
             param.sysse = map["環境SE"][0].ToArray();
             param.bgm = map["BGM"][0].ToArray();
             // One x value per display slot; GetCharacterBodyPositionById indexes it by posId.
-            param.characterPosition = map["表示場所"][0].Select(e => float.Parse(e)).ToArray();
+            param.characterPosition = map["表示場所"][0].Select(e => float.Parse(e, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
             param.sceneName = map["シーン"][0].ToArray();
             // The column order fixes scenario ids: Engine stores a scenario name's index in this
             // array as currentScenarioID.

@@ -83,7 +83,7 @@ namespace Scene.Option
             Common.PlaySysSEDecided();
 
             Scene.Switcher script = GameObject.FindWithTag("SceneManager").GetComponent<Scene.Switcher>();
-            script.ChangeScene("Title", wipeInTime, 1.0f, null);
+            script.ChangeScene("Title", wipeOutTime, 1.0f, null);
 
             Utility.Singleton<SoundPlayer>.Instance().StopBGM(0.5f);
             Utility.Singleton<SoundPlayer>.Instance().StopSEAll(0.5f);

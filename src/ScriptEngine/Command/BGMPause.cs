@@ -14,7 +14,9 @@ namespace ScriptEngine.Command {
         }
 
         public void ProcessAtLoad(string[] args, CommandParameter param, CommandResult result) {
-
+            if (param.reservedBGMInfo == null) {
+                return;
+            }
             param.reservedBGMInfo = Utility.Tuple.Create(param.reservedBGMInfo.Item1, param.reservedBGMInfo.Item2, true);
         }
     }

@@ -14,7 +14,7 @@ namespace ScriptEngine.Command
 		/// </summary>
 		public System.Collections.IEnumerator Process(string[] args, ScriptEngine.Structures.CommandParameter param, ScriptEngine.Structures.CommandResult result)
 		{
-			var duration = float.Parse(args[0]);
+			var duration = float.Parse(args[0], System.Globalization.CultureInfo.InvariantCulture);
 			var bgmId = int.Parse(args[1]);
 			var isLoop = (int.Parse(args[2]) == 1);
 			

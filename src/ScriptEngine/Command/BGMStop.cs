@@ -12,7 +12,7 @@ namespace ScriptEngine.Command
 		/// </summary>
 		public System.Collections.IEnumerator Process(string[] args, ScriptEngine.Structures.CommandParameter param, ScriptEngine.Structures.CommandResult result)
 		{
-			var duration = float.Parse(args[0]);
+			var duration = float.Parse(args[0], System.Globalization.CultureInfo.InvariantCulture);
 			Singleton<SoundPlayer>.Instance().StopBGM(duration);
 			yield break;
 		}

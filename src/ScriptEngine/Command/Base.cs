@@ -60,7 +60,7 @@ namespace ScriptEngine.Command
 					backlogOverlayCanvasGroup.SetAlpha(t);
 					messageOverlayCanvasGroup.SetAlpha(Mathf.Lerp(defaultOverlayAlpha, 0f, t));
 					// text
-					var a = Mathf.Lerp(messageText.color.a, 0f, t);
+					var a = Mathf.Lerp(defaultTextAlpha, 0f, t);
 					messageText.SetAlpha(a);
 					foreach (var elm in childMessageText) {
 						elm.SetAlpha(a);

@@ -28,6 +28,9 @@ namespace ScriptEngine.Command
 
         public void ProcessAtLoad(string[] args, CommandParameter param, CommandResult result)
         {
+            if( param.presentation.message == null )
+                return;
+
             if( param.presentation.messageBacklog != null )
                 param.backlogInfo.log.Add(param.presentation.message.GetComponent<Text>().text);
             param.presentation.message.GetComponent<Text>().text = string.Empty;

@@ -14,12 +14,12 @@ namespace ScriptEngine.Command
                 yield break;
 
             int effect_id = int.Parse(args[0]);
-            bool wait = args[0] == "1";
+            bool wait = args[1] == "1";
             switch( (Parameter.DisplayEffect)effect_id ){
                 case Parameter.DisplayEffect.Vibrate:
                     var animator = param.presentation.imagePanel.GetComponent<Animator>();
                     animator.SetTrigger("Vibrate");
-                    if( wait )
+                    if( !wait )
                         yield break;
 
                     yield return null;

@@ -16,7 +16,7 @@ namespace ScriptEngine.Command
 
             yield return StartCoroutine(new HideMessageOverlay().Process(null, param, null));
 
-            float duration = param.isSkipText ? Utility.Singleton<ConfigAccessor>.Instance().Get().charaFadeTimeSkip : float.Parse(args[0]);
+            float duration = param.isSkipText ? Utility.Singleton<ConfigAccessor>.Instance().Get().charaFadeTimeSkip : float.Parse(args[0], System.Globalization.CultureInfo.InvariantCulture);
             var image = background.GetComponent<Image>();
             var raw_image = background.GetComponent<RawImage>();
             if( image != null ){

@@ -161,6 +161,11 @@ namespace ScriptEngine.Command
         /// </summary>
         public void ProcessAtLoad(string[] args, ScriptEngine.Structures.CommandParameter param, ScriptEngine.Structures.CommandResult result)
         {
+            if (param.presentation.message == null)
+            {
+                return;
+            }
+
             string row_message = args[0];
 
             //GameObjectからComponentのText型を取得

@@ -12,7 +12,7 @@ namespace ScriptEngine.Command
         /// </summary>
         public IEnumerator Process(string[] args, ScriptEngine.Structures.CommandParameter param, ScriptEngine.Structures.CommandResult result)
         {
-            float sec = param.isSkipText ? 0.0f : float.Parse(args[0]);
+            float sec = param.isSkipText ? 0.0f : float.Parse(args[0], System.Globalization.CultureInfo.InvariantCulture);
             Utility.Singleton<SoundPlayer>.Instance().StopSEAll(sec);
 
             yield break;

@@ -16,7 +16,7 @@ namespace ScriptEngine.Command
         {
             yield return StartCoroutine(new HideMessageOverlay().Process(null, param, result));
 
-            float duration = param.isSkipText ? Utility.Singleton<ConfigAccessor>.Instance().Get().charaFadeTimeSkip : float.Parse(args[0]);
+            float duration = param.isSkipText ? Utility.Singleton<ConfigAccessor>.Instance().Get().charaFadeTimeSkip : float.Parse(args[0], System.Globalization.CultureInfo.InvariantCulture);
             int bg_id = int.Parse(args[1]);
 
             GameObject background = GameObject.FindWithTag("SEngine_Background");

@@ -40,7 +40,11 @@ namespace ScriptEngine.Command
 			var tuple = CreateCharacterImage(chara_id, face_id, show_anime_id, param.presentation.imagePanel.transform);
 			{
 				CharaInfo character_info = tuple.Item2;
-				param.charaInfoMapHide.Add(chara_id, character_info);
+				// 同じキャラが表示待ちなら、その画像は使わない
+				if (param.charaInfoMapHide.ContainsKey(chara_id)) {
+					Destroy(param.charaInfoMapHide[chara_id].instance);
+				}
+				param.charaInfoMapHide[chara_id] = character_info;
 			}
 
 			if (is_immediate) {
@@ -50,7 +54,7 @@ namespace ScriptEngine.Command
 					new HideMessageOverlay().Process(null, param, result)
 				);
 
-				// 位置IDが一致するものをshowから削除
+				// 位置IDが一致するものと、別の位置にいる同じキャラをshowから削除
 				foreach (var pair in param.charaInfoMapHide) {
 					{
 						var remove_items = param.charaInfoMapShow
@@ -58,6 +62,10 @@ namespace ScriptEngine.Command
 						if (remove_items.Any()) {
 							param.charaInfoMapShow.Remove (remove_items.First ().Key);
 						}
+					}
+					if (param.charaInfoMapShow.ContainsKey (pair.Key)) {
+						Destroy (param.charaInfoMapShow [pair.Key].instance);
+						param.charaInfoMapShow.Remove (pair.Key);
 					}
 				}
 
@@ -112,12 +120,12 @@ namespace ScriptEngine.Command
 				character_info.faceId = face_id;
 				character_info.updateFaceId = face_id;
 				character_info.willRemove = false;
-				param.charaInfoMapHide.Add(chara_id, character_info);
+				param.charaInfoMapHide[chara_id] = character_info;
 			}
 			if (is_immediate) {
 				new HideMessageOverlay().ProcessAtLoad (null, param, result);
 
-				// 位置IDが一致するものをshowから削除
+				// 位置IDが一致するものと、別の位置にいる同じキャラをshowから削除
 				foreach (var pair in param.charaInfoMapHide) {
 					{
 						var remove_items = param.charaInfoMapShow
@@ -126,6 +134,7 @@ namespace ScriptEngine.Command
 							param.charaInfoMapShow.Remove (remove_items.First ().Key);
 						}
 					}
+					param.charaInfoMapShow.Remove (pair.Key);
 				}
 
 				// 表示リストに登録

@@ -38,10 +38,13 @@ namespace ScriptEngine.Command
 					new HideMessageOverlay ().Process (null, param, result)
 				);
 
-				// 位置IDが一致するものをshowから削除
+				// 位置IDが一致するものと、別の位置にいる同じキャラをshowから削除
 				foreach (var pair in param.charaInfoMapHide) {
+					if (param.charaInfoMapShow.ContainsKey (pair.Key)) {
+						Destroy (param.charaInfoMapShow [pair.Key].instance);
+					}
 					param.charaInfoMapShow = param.charaInfoMapShow
-						.Where (e => e.Value.posId != pair.Value.posId)
+						.Where (e => e.Value.posId != pair.Value.posId && e.Key != pair.Key)
 						.ToDictionary (e => e.Key, e => e.Value);
 				}
 
@@ -93,10 +96,10 @@ namespace ScriptEngine.Command
 			if (is_immediate) {
 				new HideMessageOverlay().ProcessAtLoad (null, param, result);
 
-				// 位置IDが一致するものをshowから削除
+				// 位置IDが一致するものと、別の位置にいる同じキャラをshowから削除
 				foreach (var pair in param.charaInfoMapHide) {
 					param.charaInfoMapShow = param.charaInfoMapShow
-						.Where (e => e.Value.posId != pair.Value.posId)
+						.Where (e => e.Value.posId != pair.Value.posId && e.Key != pair.Key)
 						.ToDictionary (e => e.Key, e => e.Value);
 				}
 

@@ -16,8 +16,8 @@ namespace ScriptEngine.Command
 		public IEnumerator Process(string[] args, CommandParameter param, CommandResult result)
 		{
 			int image_id = int.Parse(args[0]);
-			float ofsx = float.Parse(args[1]);
-			float ofsy = float.Parse(args[2]);
+			float ofsx = float.Parse(args[1], System.Globalization.CultureInfo.InvariantCulture);
+			float ofsy = float.Parse(args[2], System.Globalization.CultureInfo.InvariantCulture);
 			int show_anime_id = int.Parse(args[3]);
 			bool is_immediate = (args[4] == "1");
 
@@ -117,8 +117,8 @@ namespace ScriptEngine.Command
 		public void ProcessAtLoad(string[] args, CommandParameter param, CommandResult result)
 		{
 			int image_id = int.Parse(args[0]);
-			float ofsx = float.Parse(args[1]);
-			float ofsy = float.Parse(args[2]);
+			float ofsx = float.Parse(args[1], System.Globalization.CultureInfo.InvariantCulture);
+			float ofsy = float.Parse(args[2], System.Globalization.CultureInfo.InvariantCulture);
 			int show_anime_id = int.Parse(args[3]);
 			bool is_immediate = (args[4] == "1");
 

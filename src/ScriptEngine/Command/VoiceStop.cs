@@ -11,7 +11,7 @@ namespace ScriptEngine.Command
 	{
 		public IEnumerator Process( string[] args, CommandParameter param, CommandResult result )
 		{
-			var time = float.Parse( args[0] );
+			var time = float.Parse( args[0], System.Globalization.CultureInfo.InvariantCulture );
 			if( time == 0 ) {
 				Singleton<SoundPlayer>.Instance().StopVoice( 0.0f );
 			} else {

@@ -10,7 +10,7 @@ namespace ScriptEngine.Command
 	{
 		public IEnumerator Process( string[] args, CommandParameter param, CommandResult result )
 		{
-			var duration = float.Parse( args[0] );
+			var duration = float.Parse( args[0], System.Globalization.CultureInfo.InvariantCulture );
 			yield return new WaitForSeconds( duration );
 		}
 		public void ProcessAtLoad( string[] args, CommandParameter param, CommandResult result )

@@ -11,7 +11,7 @@ namespace ScriptEngine.Command
 	{
 		public IEnumerator Process( string[] args, CommandParameter param, CommandResult result )
 		{
-			var duration = float.Parse( args[0] );
+			var duration = float.Parse( args[0], System.Globalization.CultureInfo.InvariantCulture );
 
 			var is_elapsed = false;
 			StartCoroutine( CoroutineUtil.WaitForSecondsThenProcess( duration, () => { is_elapsed = true; } ) );

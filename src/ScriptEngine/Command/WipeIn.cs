@@ -17,7 +17,7 @@ namespace ScriptEngine.Command
 		{
 			if( param.presentation.wipe == null ) yield break;
 
-			var duration = float.Parse( args[0] );
+			var duration = float.Parse( args[0], System.Globalization.CultureInfo.InvariantCulture );
 			var effect_no = int.Parse( args[1] );
 
 			var image = param.presentation.wipe.GetComponent<Image>();
