@@ -16,10 +16,10 @@ namespace Utility {
     static public T Instance() {
       if(instance == null) {
         Type[] arg_types = {};
-        var constructors = typeof(T)
+        var constructor = typeof(T)
             .GetConstructor(BindingFlags.NonPublic|BindingFlags.Instance, null, arg_types, null);
         object[] carg = {};
-        instance = (T)constructors.Invoke(carg);
+        instance = (T)constructor.Invoke(carg);
       }
       return instance;
     }

@@ -108,13 +108,13 @@ namespace Scene.Extra
         public IEnumerator Move(float target)
         {
             yield return new WaitForSeconds(fadeTime);
-            var tmp = 0f;
+            var velocity = 0f;
             do
             {
-                var newX = Mathf.SmoothDamp(transform.localPosition.x, target, ref tmp, 0.4f);
+                var newX = Mathf.SmoothDamp(transform.localPosition.x, target, ref velocity, 0.4f);
                 transform.localPosition = transform.localPosition.xx(newX);
                 yield return null;
-            } while (Mathf.Abs(tmp) > 1f);
+            } while (Mathf.Abs(velocity) > 1f);
             transform.localPosition = transform.localPosition.xx(target);
         }
 

@@ -43,21 +43,21 @@ namespace Scene.SaveLoad
 
         public void ShowPage(int pageNo)
         {
-            int num1 = (pageNo - 1) * 3;
-            int num2 = (pageNo - 1) * 3 + 1;
-            int num3 = (pageNo - 1) * 3 + 2;
+            int fileno1 = (pageNo - 1) * 3;
+            int fileno2 = (pageNo - 1) * 3 + 1;
+            int fileno3 = (pageNo - 1) * 3 + 2;
 
-            index1.text = (num1 + 1).ToString();
-            index2.text = (num2 + 1).ToString();
-            index3.text = (num3 + 1).ToString();
+            index1.text = (fileno1 + 1).ToString();
+            index2.text = (fileno2 + 1).ToString();
+            index3.text = (fileno3 + 1).ToString();
 
-            if (userData[num1] != null) data1.SendMessage("UpdateContents", userData[num1], SendMessageOptions.DontRequireReceiver);
+            if (userData[fileno1] != null) data1.SendMessage("UpdateContents", userData[fileno1], SendMessageOptions.DontRequireReceiver);
             else data1.SendMessage("Reset", SendMessageOptions.DontRequireReceiver);
 
-            if (userData[num2] != null) data2.SendMessage("UpdateContents", userData[num2], SendMessageOptions.DontRequireReceiver);
+            if (userData[fileno2] != null) data2.SendMessage("UpdateContents", userData[fileno2], SendMessageOptions.DontRequireReceiver);
             else data2.SendMessage("Reset", SendMessageOptions.DontRequireReceiver);
 
-            if (userData[num3] != null) data3.SendMessage("UpdateContents", userData[num3], SendMessageOptions.DontRequireReceiver);
+            if (userData[fileno3] != null) data3.SendMessage("UpdateContents", userData[fileno3], SendMessageOptions.DontRequireReceiver);
             else data3.SendMessage("Reset", SendMessageOptions.DontRequireReceiver);
         }
 

@@ -36,7 +36,7 @@ namespace ScriptEngine.Command
 			body.sprite = Parameter.GetCharacterBodyById (id);
 			// サイズ調整
 			var rectTransform = body.rectTransform;
-			var height = rectTransform.sizeDelta.y / body.sprite.rect.height; // 解像度を保つための係数
+			var scale = rectTransform.sizeDelta.y / body.sprite.rect.height; // 解像度を保つための係数
 			rectTransform.sizeDelta = new Vector2 (body.sprite.rect.width / body.sprite.rect.height * rectTransform.sizeDelta.y, rectTransform.sizeDelta.y);
 			// 位置調整
 			body.rectTransform.anchoredPosition = Parameter.GetCharacterBodyPositionById (id, posId);
@@ -46,7 +46,7 @@ namespace ScriptEngine.Command
 			face.sprite = Parameter.GetCharacterFaceById (id, faceId);
 			// サイズ調整
 			rectTransform = face.rectTransform;
-			rectTransform.sizeDelta = new Vector2 (height * face.sprite.rect.width, height * face.sprite.rect.height);
+			rectTransform.sizeDelta = new Vector2 (scale * face.sprite.rect.width, scale * face.sprite.rect.height);
 			// 位置調整
 			face.rectTransform.anchoredPosition = Parameter.GetCharacterFacePositionById (id);
 

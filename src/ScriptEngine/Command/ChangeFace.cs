@@ -61,9 +61,9 @@ namespace ScriptEngine.Command
 					image.sprite = Parameter.GetCharacterFaceById(c.Item1, c.Item2.updateFaceId);
 					
 					// サイズ調整
-					var height = body.rectTransform.sizeDelta.y / body.sprite.rect.height;
+					var scale = body.rectTransform.sizeDelta.y / body.sprite.rect.height;
 					var rectTransform = image.rectTransform;
-					rectTransform.sizeDelta = new Vector2(height * rectTransform.sizeDelta.x, height * rectTransform.sizeDelta.y);
+					rectTransform.sizeDelta = new Vector2(scale * rectTransform.sizeDelta.x, scale * rectTransform.sizeDelta.y);
 					
 					// 位置調整
 					rectTransform.anchoredPosition = Parameter.GetCharacterFacePositionById(c.Item1);

@@ -33,7 +33,7 @@ namespace ScriptEngine.Command
             var overlay = new HideMessageOverlay();
             overlay.ProcessAtLoad(null, param, null);
 
-            param.reservedBGMId = -1;
+            param.reservedBgId = -1;
         }
     }
 }

@@ -51,7 +51,7 @@ namespace ScriptEngine.Command
             new HideMessageOverlay().ProcessAtLoad(null, param, result);
 
             int bg_id = int.Parse(args[1]);
-            param.reservedBGMId = bg_id;
+            param.reservedBgId = bg_id;
         }
 
         /// <summary>
@@ -59,7 +59,7 @@ namespace ScriptEngine.Command
         /// </summary>
         public void ProcessAtPostLoad(ScriptEngine.Structures.CommandParameter param)
         {
-            if (param.reservedBGMId == -1)
+            if (param.reservedBgId == -1)
             {
                 return;
             }
@@ -67,7 +67,7 @@ namespace ScriptEngine.Command
             GameObject new_background = (GameObject)Instantiate(Resources.Load("Prefab/Background"));
             Image image = new_background.GetComponent<Image>();
             Common.SetAlpha(image, 1.0f);
-            image.sprite = Parameter.GetBackgroundById(param.reservedBGMId);
+            image.sprite = Parameter.GetBackgroundById(param.reservedBgId);
 
             image.rectTransform.sizeDelta = new Vector2(image.sprite.rect.width, image.sprite.rect.height);
 

@@ -16,12 +16,12 @@ namespace ScriptEngine.Command
 		{
 			int chara_id = int.Parse(args[0]);
 			int face_id = int.Parse(args[1]);
-			int show_anime_id = int.Parse(args[2]);
+			int pos_id = int.Parse(args[2]);
 			bool is_immediate = (args[3] == "1");
 
 			// すでに同じIDを表示状態の場合は無視
 			if (param.charaInfoMapShow.ContainsKey(chara_id)) {
-				if (param.charaInfoMapShow[chara_id].posId == show_anime_id) {
+				if (param.charaInfoMapShow[chara_id].posId == pos_id) {
 					yield break;
 				}
 			}
@@ -30,14 +30,14 @@ namespace ScriptEngine.Command
 			// 指定場所にキャラがいた場合は退場
 			{
 				var remove_items = param.charaInfoMapHide
-					.Where (e => e.Value.posId == show_anime_id)
+					.Where (e => e.Value.posId == pos_id)
 					.ToList ();
 				foreach (var item in remove_items) {
 					param.charaInfoMapHide.Remove (item.Key);
 				}
 			}
 
-			var tuple = CreateCharacterImage(chara_id, face_id, show_anime_id, param.presentation.imagePanel.transform);
+			var tuple = CreateCharacterImage(chara_id, face_id, pos_id, param.presentation.imagePanel.transform);
 			{
 				CharaInfo character_info = tuple.Item2;
 				// 同じキャラが表示待ちなら、その画像は使わない
@@ -104,19 +104,19 @@ namespace ScriptEngine.Command
 		{
 			int chara_id = int.Parse(args[0]);
 			int face_id = int.Parse(args[1]);
-			int show_anime_id = int.Parse(args[2]);
+			int pos_id = int.Parse(args[2]);
 			bool is_immediate = (args[3] == "1");
 
 			// すでに同じIDを表示状態の場合は無視
 			if (param.charaInfoMapShow.ContainsKey(chara_id)) {
-				if (param.charaInfoMapShow[chara_id].posId == show_anime_id) {
+				if (param.charaInfoMapShow[chara_id].posId == pos_id) {
 					return;
 				}
 			}
 
 			{
 				CharaInfo character_info = new CharaInfo ();
-				character_info.posId = show_anime_id;
+				character_info.posId = pos_id;
 				character_info.faceId = face_id;
 				character_info.updateFaceId = face_id;
 				character_info.willRemove = false;

@@ -32,8 +32,8 @@ namespace ScriptEngine.Structures {
         public int currentIfNo;
         // 予約しておいたBGMの Id, IsLoop, FadeIn
         public Utility.Tuple<int, bool, bool> reservedBGMInfo;
-        // 予約しておいたBGMのId
-        public int reservedBGMId = -1;
+        // 予約しておいた背景のId
+        public int reservedBgId = -1;
 
         /// <summary>
         /// Both maps are keyed by int, so each key holds at most one shown and one hidden entry at
