@@ -24,7 +24,7 @@ public class SoundPlayer : Singleton<SoundPlayer> {
 
   private GameObject      sysSEPlayer;
   private AudioSource     audioSourceSysSE;
-  private GameObject      voisePlayer;
+  private GameObject      voicePlayer;
   private AudioSource     audioSourceVoice;
   private Sound.VoicePlayer     voiceScript;
   private Dictionary<int, AudioClip> audioClips = new Dictionary<int, AudioClip>();
@@ -64,10 +64,10 @@ public class SoundPlayer : Singleton<SoundPlayer> {
       this.audioSourceSysSE = this.sysSEPlayer.GetComponent<AudioSource>();
       this.audioSourceSysSE.outputAudioMixerGroup = androidMixer;
 
-      this.voisePlayer      = this.soundPlayer.transform.Find("VoicePlayer").gameObject ;
-      this.audioSourceVoice = this.voisePlayer.GetComponent<AudioSource>();
+      this.voicePlayer      = this.soundPlayer.transform.Find("VoicePlayer").gameObject ;
+      this.audioSourceVoice = this.voicePlayer.GetComponent<AudioSource>();
       this.audioSourceVoice.outputAudioMixerGroup = androidMixer;
-      this.voiceScript      = this.voisePlayer.GetComponent<Sound.VoicePlayer>();
+      this.voiceScript      = this.voicePlayer.GetComponent<Sound.VoicePlayer>();
 
       // Clips are loaded once in the order GetSysSE returns them, so a PlaySysSE id is a position
       // in this list.

@@ -18,8 +18,7 @@ namespace ScriptEngine.Command
                 yield break;
             }
 
-            GameObject game = param.presentation.speakerIcon;
-            game.SetActive(false);
+            param.presentation.speakerIcon.SetActive(false);
 
             yield break;
         }
@@ -34,8 +33,7 @@ namespace ScriptEngine.Command
                 return;
             }
 
-            GameObject game = param.presentation.speakerIcon;
-            game.SetActive(false);
+            param.presentation.speakerIcon.SetActive(false);
         }
     }
 }

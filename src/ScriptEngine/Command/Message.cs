@@ -262,15 +262,14 @@ namespace ScriptEngine.Command
                     //タグに含まれているルビをリソースからロード
                     endTag = string.Empty;
                     string ruby = tag.Split('=')[1];
-                    string pathr = "prefab/Ruby";
-                    Object ruby_text = Resources.Load(pathr);
-                    GameObject Ruby_Text = (GameObject)Instantiate(ruby_text, Vector3.zero, Quaternion.identity);
-                    Ruby_Text.transform.SetParent(messageText.transform);
-                    Ruby_Text.transform.localScale = Vector3.one;
+                    Object ruby_prefab = Resources.Load("prefab/Ruby");
+                    GameObject ruby_object = (GameObject)Instantiate(ruby_prefab, Vector3.zero, Quaternion.identity);
+                    ruby_object.transform.SetParent(messageText.transform);
+                    ruby_object.transform.localScale = Vector3.one;
                     string[] line_message = messageText.text.Split('\n');
                     string last_message = line_message[line_message.Count() - 1];
-                    Ruby_Text.GetComponent<Ruby>().currentLine = line_message.Count();
-                    Text ruby_options = Ruby_Text.GetComponent<Text>();
+                    ruby_object.GetComponent<Ruby>().currentLine = line_message.Count();
+                    Text ruby_options = ruby_object.GetComponent<Text>();
                     ruby_options.text = ruby;
                     ruby_options.fontSize = messageText.fontSize / 2;
                     int nowmesslen = last_message.Count() % messageText.fontSize;

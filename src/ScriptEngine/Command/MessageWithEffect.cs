@@ -38,7 +38,7 @@ namespace ScriptEngine.Command
             char[] message = args[0].ToArray();
 
             //エフェクトID取得
-            int efoctid = int.Parse(args[1]);
+            int effect_id = int.Parse(args[1]);
 
             for (int i = 1; i <= message.Length; i++)
             {
@@ -48,21 +48,19 @@ namespace ScriptEngine.Command
                 }
 
                 //テキストエフェクト用Prefabを作成
-                string path = "prefab/TextEffect";
-
-                Object text = Resources.Load(path);
-                GameObject Text_Effect = (GameObject)Instantiate(text, Vector3.zero, Quaternion.identity);
+                Object effect_prefab = Resources.Load("prefab/TextEffect");
+                GameObject effect_object = (GameObject)Instantiate(effect_prefab, Vector3.zero, Quaternion.identity);
 
                 //メッセージをいれる外枠のGameObjectを親オブジェクトに指定
-                Text_Effect.transform.SetParent(ui_message.transform);
+                effect_object.transform.SetParent(ui_message.transform);
 
                 //UIの座標
-                Text effect_text = Text_Effect.GetComponent<Text>();
+                Text effect_text = effect_object.GetComponent<Text>();
 
                 RectTransform effect_transform = effect_text.rectTransform;
 
                 //アニメーションを受け取る
-                Animator anim = Text_Effect.GetComponent<Animator>();
+                Animator anim = effect_object.GetComponent<Animator>();
 
                 //配置を座標から変更
                 effect_transform.anchoredPosition = new Vector2((i - 1) * effect_transform.rect.width * 1.50f, -35f);
@@ -71,7 +69,7 @@ namespace ScriptEngine.Command
                 effect_text.text = message[i - 1].ToString();
 
                 //エフェクトIDに応じたトリガーを設定
-                anim.SetTrigger(Parameter.GetTextEffectById(efoctid));
+                anim.SetTrigger(Parameter.GetTextEffectById(effect_id));
 
                 yield return new WaitForSeconds(Utility.Singleton<ConfigAccessor>.Instance().Get().defaultTextSpeed);
             }

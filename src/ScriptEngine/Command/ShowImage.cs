@@ -42,26 +42,26 @@ namespace ScriptEngine.Command
 				List<Coroutine> coroutines = new List<Coroutine> ();
 				List<Image> fadein_images = new List<Image> ();
 				foreach (var info in param.imageInfoHide) {
-					var game = (GameObject)Instantiate (Resources.Load ("prefab/Image"));
+					var instance = (GameObject)Instantiate (Resources.Load ("prefab/Image"));
 
 					// 管理変数に登録
-					info.instance = game;
+					info.instance = instance;
 
 					// 親を設定
-					game.transform.SetParent(param.presentation.imagePanel.transform);
-					game.transform.localPosition = Vector3.zero;
-					game.transform.localScale = Vector3.one;
+					instance.transform.SetParent(param.presentation.imagePanel.transform);
+					instance.transform.localPosition = Vector3.zero;
+					instance.transform.localScale = Vector3.one;
 					var background_cnt = GameObject.FindWithTag ("SEngine_Background") == null ? 0 : 1;
-					game.transform.SetSiblingIndex (background_cnt + param.charaInfoMapShow.Count + param.imageInfoShow.Count);
+					instance.transform.SetSiblingIndex (background_cnt + param.charaInfoMapShow.Count + param.imageInfoShow.Count);
 
-					Image image = game.GetComponent<Image> ();
+					Image image = instance.GetComponent<Image> ();
 					image.sprite = Parameter.GetImageById (info.imageId);
 
 					var rt = image.rectTransform;
 					rt.sizeDelta = new Vector2(image.sprite.rect.width, image.sprite.rect.height);
 					rt.anchoredPosition = new Vector2(info.ofsx, info.ofsy);
 
-					Animator animator = game.GetComponent<Animator>();
+					Animator animator = instance.GetComponent<Animator>();
 					switch ((Parameter.CharacterShowAnime)info.showAnimeId) {
 					case Parameter.CharacterShowAnime.FadeIn:
 						fadein_images.Add (image);
@@ -149,19 +149,19 @@ namespace ScriptEngine.Command
 		public void ProcessAtPostLoad(CommandParameter param)
 		{
 			foreach (var info in param.imageInfoShow) {
-				var game = (GameObject)Instantiate (Resources.Load ("prefab/Image"));
+				var instance = (GameObject)Instantiate (Resources.Load ("prefab/Image"));
 
 				// 管理変数に登録
-				info.instance = game;
+				info.instance = instance;
 
 				// 親を設定
-				game.transform.SetParent(param.presentation.imagePanel.transform);
-				game.transform.localPosition = Vector3.zero;
-				game.transform.localScale = Vector3.one;
+				instance.transform.SetParent(param.presentation.imagePanel.transform);
+				instance.transform.localPosition = Vector3.zero;
+				instance.transform.localScale = Vector3.one;
 				var background_cnt = GameObject.FindWithTag ("SEngine_Background") == null ? 0 : 1;
-				game.transform.SetSiblingIndex (background_cnt + param.charaInfoMapShow.Count + param.imageInfoShow.Count);
+				instance.transform.SetSiblingIndex (background_cnt + param.charaInfoMapShow.Count + param.imageInfoShow.Count);
 
-				Image image = game.GetComponent<Image> ();
+				Image image = instance.GetComponent<Image> ();
 				image.sprite = Parameter.GetImageById (info.imageId);
 				Common.SetAlpha (image, 1.0f);
 

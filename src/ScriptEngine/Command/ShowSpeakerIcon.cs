@@ -15,9 +15,9 @@ namespace ScriptEngine.Command
 			}
 
 			int icon_id = int.Parse (args [0]);
-			GameObject game = param.presentation.speakerIcon;
-			game.SetActive (true);
-			Image image = game.GetComponent<Image> ();
+			GameObject speaker_icon = param.presentation.speakerIcon;
+			speaker_icon.SetActive (true);
+			Image image = speaker_icon.GetComponent<Image> ();
 			image.sprite = Parameter.GetImageById (icon_id);
 			yield break;
 		}
@@ -29,9 +29,9 @@ namespace ScriptEngine.Command
 			}
 
 			int icon_id = int.Parse (args [0]);
-			GameObject game = param.presentation.speakerIcon;
-			game.SetActive (true);
-			Image image = game.GetComponent<Image> ();
+			GameObject speaker_icon = param.presentation.speakerIcon;
+			speaker_icon.SetActive (true);
+			Image image = speaker_icon.GetComponent<Image> ();
 			image.sprite = Parameter.GetImageById (icon_id);
 		}
 	}
