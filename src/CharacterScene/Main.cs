@@ -126,7 +126,7 @@ namespace CharacterScene {
             var bytes = Common.ReadAllBytes(path, Encoding.ASCII);
             var tex = new Texture2D(w, h, TextureFormat.ARGB32, false);
             tex.LoadImage(bytes);
-            var sprite = Sprite.Create(tex, new Rect(0f, 0f, (float)w, (float)h), Vector2.zero);
+            var sprite = Sprite.Create(tex, new Rect(0f, 0f, w, h), Vector2.zero);
             return sprite;
         }
 

@@ -84,7 +84,6 @@ namespace ScriptEngine {
             byte[] charCountForLineBreak = data.Skip(offset).Take(2).ToArray();
             offset += 2;
 
-            config.startScriptName = System.Text.Encoding.Unicode.GetString(nameData);
             // ToInt16 reads two bytes and ToSingle four, in the machine's byte order, so on the
             // usual little-endian platforms the file must be little-endian. A slice left short
             // because the data ended early makes BitConverter throw.

@@ -35,8 +35,7 @@ namespace Utility {
       Func<bool> process = () => {
         elapsed += Time.deltaTime;
         var t     = Mathf.Clamp01(elapsed / time);
-        var b       = update_(Mathf.Lerp(from, to, t));
-        if(b){
+        if(update_(Mathf.Lerp(from, to, t))){
           return true;
         }
         return t == 1f;

@@ -18,7 +18,7 @@ namespace ScriptEngine.Command
             }
 
             int se_id = int.Parse(args[0]);
-            bool is_loop = int.Parse(args[1]) == 1 ? true : false;
+            bool is_loop = int.Parse(args[1]) == 1;
 
             Utility.Singleton<SoundPlayer>.Instance().PlaySE(se_id, is_loop);
 
