@@ -25,21 +25,6 @@ namespace ScriptEngine {
     /// </summary>
     public class Engine : MonoBehaviour {
 
-        // IF系コマンドの番号
-        private const int CommandIf = 30;
-        private const int CommandElsif = 31;
-        private const int CommandElse = 32;
-        private const int CommandEndif = 33;
-        /// <summary>
-        /// These opcode values must match the command bytes in the scenario files;
-        /// IsCurrentCommandIf treats all five, choice included, as one branch family.
-        /// </summary>
-        private const int CommandChoice = 34;
-        // メッセージ系コマンドの番号
-        private const int CommandMessage = 49;
-        private const int CommandMessageName = 50;
-        private const int CommandMessageVoice = 51;
-
         // シナリオ中に表示される要素
         public Presentation presentation;
         // 各コマンドのオフセット
@@ -366,17 +351,17 @@ namespace ScriptEngine {
         }
         // 現在処理しているコマンドがIfであるか判定する
         public bool IsCurrentCommandIf() {
-            return currentCmd == CommandIf
-                || currentCmd == CommandElsif
-                || currentCmd == CommandElse
-                || currentCmd == CommandEndif
-                || currentCmd == CommandChoice;
+            return currentCmd == (int)CommandManager.Ids.If2WithVar
+                || currentCmd == (int)CommandManager.Ids.If2WithId
+                || currentCmd == (int)CommandManager.Ids.If3WithVar
+                || currentCmd == (int)CommandManager.Ids.If3WithId
+                || currentCmd == (int)CommandManager.Ids.If4WithVar;
         }
         // 現在処理しているコマンドがメッセージであるか判定する
         public bool IsCurrentCommandMessage() {
-            return currentCmd == CommandMessage
-                || currentCmd == CommandMessageName
-                || currentCmd == CommandMessageVoice;
+            return currentCmd == (int)CommandManager.Ids.Message
+                || currentCmd == (int)CommandManager.Ids.MessageWithSpeaker
+                || currentCmd == (int)CommandManager.Ids.MessageWithSpeakerIcon;
         }
         // バックログを表示中であるか取得する
         public bool IsShowBacklog() {

@@ -69,7 +69,7 @@ namespace Scene.Option
         public void On()
         {
             isLight = true;
-            Common.SetAlpha(GetComponent<Image>(), 0.9f);
+            Common.SetAlpha(GetComponent<Image>(), selectedAlpha);
         }
 
         public void UpdateLight(int currentLevel)
